@@ -1,5 +1,6 @@
 // The start: boots the Loader scene and plays the game from typed commands, one a line, printing what the screen shows.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -20,7 +21,7 @@ public static class Program {
 	}
 }
 
-/// <summary>The host's input and screen: wait, click, touch, key, joystick and show.</summary>
+/// <summary>The host's input and screen: wait, click, touch, key, joystick, set and show.</summary>
 public static class Commands {
 	public static string Run(string line) {
 		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -37,12 +38,13 @@ public static class Commands {
 					EngineHost.Frame();
 					return "";
 				case "joystick": EngineHost.SetJoysticks(words[1] == "none" ? new string[0] : new[] { words[1] }); return "";
+				case "set": return Set(words[1], words[2]);
 				case "show": return Show();
 			}
 		}
 		catch (IndexOutOfRangeException) { }
 		catch (FormatException) { }
-		return "usage: wait S | click NAME | touch left|right|both S | key NAME S | joystick NAME|none | show\n";
+		return "usage: wait S | click NAME | touch left|right|both S | key NAME S | joystick NAME|none | set NAME VALUE|on|off | show\n";
 	}
 
 	static float Seconds(string[] words, int i) { return float.Parse(words[i], CultureInfo.InvariantCulture); }
@@ -53,10 +55,27 @@ public static class Commands {
 		EngineHost.Run(seconds - 1f / Application.targetFrameRate);
 	}
 
+	// The controls a finger can reach: active and interactable.
+	static IEnumerable<T> Usable<T>() where T : Selectable {
+		return Object.FindObjectsOfType<T>().Where(x => x.interactable && x.isActiveAndEnabled);
+	}
+
 	static string Click(string name) {
-		Button b = Object.FindObjectsOfType<Button>().FirstOrDefault(x => x.name == name && x.interactable && x.isActiveAndEnabled);
+		Button b = Usable<Button>().FirstOrDefault(x => x.name == name);
 		if (b == null) return "none: " + name + "\n";
 		b.onClick.Invoke();
+		EngineHost.Frame();
+		return "";
+	}
+
+	// Moves a slider to a value or turns a toggle on or off through its own value, so its onValueChanged runs.
+	static string Set(string name, string value) {
+		Slider slider = Usable<Slider>().FirstOrDefault(x => x.name == name);
+		Toggle toggle = Usable<Toggle>().FirstOrDefault(x => x.name == name);
+		if (slider != null) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+		else if (toggle == null) return "none: " + name + "\n";
+		else if (value == "on" || value == "off") toggle.isOn = value == "on";
+		else throw new FormatException();
 		EngineHost.Frame();
 		return "";
 	}
@@ -84,13 +103,15 @@ public static class Commands {
 		return t;
 	}
 
-	/// <summary>The screen: scene name, each active text, each active interactable button, the player ship.</summary>
+	/// <summary>The screen: scene name, each active text, each active interactable button, slider and toggle, the player ship.</summary>
 	public static string Show() {
 		StringBuilder s = new StringBuilder("scene: " + SceneManager.GetActiveScene().name + "\n");
 		foreach (Text t in Object.FindObjectsOfType<Text>())
 			if (t.isActiveAndEnabled && t.text.Length > 0) s.Append(t.name + ": " + t.text.Replace("\n", " / ") + "\n");
-		string buttons = string.Join(" ", Object.FindObjectsOfType<Button>().Where(b => b.interactable && b.isActiveAndEnabled).Select(b => b.name));
+		string buttons = string.Join(" ", Usable<Button>().Select(b => b.name));
 		if (buttons.Length > 0) s.Append("buttons: " + buttons + "\n");
+		foreach (Slider slider in Usable<Slider>()) s.Append(string.Format(CultureInfo.InvariantCulture, "slider {0}: {1:0.##}\n", slider.name, slider.value));
+		foreach (Toggle toggle in Usable<Toggle>()) s.Append("toggle " + toggle.name + ": " + (toggle.isOn ? "on" : "off") + "\n");
 		if (SceneManager.GetActiveScene().name == "Game" && GameManager.PlayerShip != null) {
 			Ship ship = GameManager.PlayerShip;
 			s.Append(string.Format(CultureInfo.InvariantCulture, "ship: position ({0:F1}, {1:F1}) velocity ({2:F1}, {3:F1}) angle {4:F0} fuel {5:F1}\n",

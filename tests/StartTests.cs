@@ -1,7 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class StartTests : Play {
 	[Fact]
@@ -135,9 +138,8 @@ public class StartTests : Play {
 	[Fact]
 	public void OptionsSteerTheControls() {
 		Boot();
-		Run("click Options");
-		Find<Slider>("RotateSensitivity").value = 0.5f;
-		Find<Toggle>("InvertRotation").isOn = true;
+		Assert.Equal("", Run("click Options", "set RotateSensitivity 0.5", "set InvertRotation on"));
+		Assert.Contains("toggle InvertRotation: on", Commands.Show());
 		Run("click OptionsClose", "click Play", "wait 5");
 		float start = PlayerShip.transform.eulerAngles.z;
 		Run("touch left 0.5");
@@ -147,14 +149,17 @@ public class StartTests : Play {
 
 	[Fact]
 	public void MusicFollowsTheSceneAndDifficulty() {
-		Boot();
-		AudioSource[] sources = Find<AudioManager>().GetComponents<AudioSource>();
-		Assert.Equal("menu", sources[0].clip.name);
-		Run("click Play", "wait 5");
-		AudioSource music = Find<AudioManager>().GetComponents<AudioSource>()[0];
-		Assert.Equal("easy", music.clip.name);
-		Assert.True(music.isPlaying);
-		Run("touch both 0.5");
-		Assert.Contains(Find<AudioManager>().GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "thrust");
+		TextWriter log = Console.Error;
+		StringWriter heard = new StringWriter();
+		Console.SetError(heard);
+		try {
+			Boot();
+			Run("click Play", "wait 5", "touch both 0.5", "wait 0.5");
+		}
+		finally { Console.SetError(log); }
+		string[] played = heard.ToString().Split('\n').Where(l => l.StartsWith("Audio: ")).ToArray();
+		Assert.Equal(new[] { "Audio: play menu (loop)", "Audio: play click", "Audio: play easy (loop)" }, played.Take(3));
+		Assert.Contains("Audio: play thrust (loop)", played);
+		Assert.Contains("Audio: stop thrust (loop)", played);
 	}
 }

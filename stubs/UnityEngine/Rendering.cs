@@ -82,7 +82,7 @@ namespace UnityEngine {
 		public static AudioClip Create(string name, float length) { return new AudioClip { name = name, length = length }; }
 	}
 
-	// Plays nothing; keeps the playing state, timed by game time.
+	// Plays nothing; keeps the playing state, timed by game time, and tells the log what it plays.
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public bool loop;
@@ -105,19 +105,29 @@ namespace UnityEngine {
 			playing = clip != null;
 			paused = false;
 			start = Time.time;
+			if (playing) Say("play");
 		}
-		public void Stop() { playing = paused = false; shotsEnd = 0f; }
+		public void Stop() {
+			if (ClipRunning) Say("stop");
+			playing = paused = false;
+			shotsEnd = 0f;
+		}
 		public void Pause() {
 			if (paused) return;
 			paused = true;
 			pausedAt = Time.time;
+			if (ClipRunning) Say("pause");
 		}
 		public void UnPause() {
 			if (!paused) return;
 			paused = false;
 			start += Time.time - pausedAt;
 			shotsEnd += Time.time - pausedAt;
+			if (ClipRunning) Say("resume");
 		}
+
+		// The speaker: one short line in the log for each clip that starts, stops, pauses or resumes.
+		void Say(string what) { Debug.Log("Audio: " + what + " " + clip.name + (loop ? " (loop)" : "")); }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {
 			if (clip == null) return;
 			shotsEnd = Math.Max(shotsEnd, Time.time + Duration(clip));
