@@ -132,6 +132,13 @@ public class GameManager : Singleton<GameManager> {
 
 
 
+	// Awake, not Start: in the Game scene Start runs after OnLevelWasLoaded has set this game's lives.
+	void Awake() {
+		if (PlayerPrefs.HasKey("Lives")) {
+			livesRemaining = PlayerPrefs.GetInt("Lives");
+		}
+	}
+
 	void Start() {
 		Application.targetFrameRate = 30;
 		gameRunning = false;

@@ -106,7 +106,6 @@ public class GhostManager : Singleton<GhostManager> {
     public static void StopRecording(bool finished = true)
     {
         doRecord = false;
-        isRecording = false;
         // Read only after the loop exits, so StopRecording must run before Recording copies it
         // into the ghost.
         levelComplete = finished;
@@ -145,6 +144,8 @@ public class GhostManager : Singleton<GhostManager> {
 	{
 		// The seed is set even on failure; the default 42 applies when the request itself errored.
 		GameManager.SetSeed (seed);
+		// The previous race's rival run goes; only this answer's competitor is replayed.
+		storedGhost = new GhostArray();
 		if (ok)
 		{
 			GhostManager.RequestUserGhost(other);
@@ -228,6 +229,10 @@ public class GhostManager : Singleton<GhostManager> {
 	// upload the final ghost to the server
 	private static IEnumerator sendingGhost()
 	{
+		// The run being stopped is stored first (Recording wakes up to frameRate later).
+		while (isRecording) {
+			yield return null;
+		}
 		string jsonData = JsonUtility.ToJson(savedGhost);
 		// The score field carries the level reached, not a points total.
 		string payload = "uuid=" + SocialManager.getUniqueId() + "&name=" + SocialManager.getUsername() + "&seed=" + GameManager.Seed.ToString() + "&mode=" + GameManager.Mode.ToString() + "&score=" + GameManager.Level.ToString();

@@ -23,11 +23,12 @@ public class PauseManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Pausing is refused while GameManager.blockPause is set (the self-destruct countdown). The
-	/// event is raised only when the state changes.
+	/// Pausing is refused while GameManager.blockPause is set (the self-destruct countdown), and
+	/// while already paused, so the velocity saved by the first pause is kept. The event is raised
+	/// only when the state changes.
 	/// </summary>
 	public static void Pause(bool pause) {
-		if (pause && GameManager.blockPause) {
+		if (pause && (GameManager.blockPause || paused)) {
 			return;
 		}
 		bool changed = (paused != pause);

@@ -74,6 +74,11 @@ public class FlightTests : Play {
 		float angle = Ship.eulerAngles.z;
 		Run("wait 2");
 		Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(angle, Ship.eulerAngles.z)), 9f, 11f);
+		// The landed ship rides its pad round and round without creeping off it.
+		Transform home = Ship.parent.GetComponentInParent<Planet>().transform;
+		float height = (Ship.position - home.position).magnitude;
+		Run("wait 40");
+		Assert.Equal(height, (Ship.position - home.position).magnitude, 2);
 	}
 
 	[Fact]

@@ -141,7 +141,23 @@ public class ServerTests : Play, IDisposable {
 		Assert.StartsWith("Finished the level in", Find<Text>("Content").text);
 		Land();
 		Assert.True(GameManager.Credits >= slow + 500, "paid " + GameManager.Credits);
+		Quit();
+		Run("click Monthly", "wait 4"); // no Monthly rival: nobody's run is replayed
+		Assert.Null(GhostManager.Ship);
+		Assert.DoesNotContain("Opponent", Commands.Show());
 		second.Dispose();
+	}
+
+	[Fact]
+	public void QuittingARaceUploadsTheRunSoFarAndTheMenuTellsOfTheNewHighScore() {
+		Boot();
+		Run("click Daily", "wait 4", "touch both 1");
+		Quit();
+		string replay = new HttpClient().GetStringAsync(server.BaseUrl + "/replay?uuid=player-1&seed=20250314").Result;
+		Assert.Contains("\"level\":1,", replay);
+		// A death, then Quit on the death panel: the upload's answer reaches the Menu.
+		Run("click Weekly", "wait 4", "touch both 1.5", "touch left 2", "touch both 4", "wait 2.5", "click LossQuit", "wait 1");
+		Assert.Contains("You set a new weekly high score!", Commands.Show());
 	}
 
 	[Fact]

@@ -15,8 +15,10 @@ public class StartTests : Play {
 		Assert.Equal(100f, Find<Slider>("Progress").value);
 		Run("wait 3");
 		Assert.Equal("Loader", Scene);
-		Run("wait 1.5");
-		Assert.Equal("Menu", Scene);
+		while (Scene == "Loader") EngineHost.Frame();
+		Assert.InRange(Time.time, 4f, 5.5f);
+		// The first screen of a scene comes after its Starts: the quit dialogue is already hidden.
+		Assert.DoesNotContain("QuitYes", Commands.Show());
 		Assert.Contains("Credits: cR: 0", Commands.Show());
 	}
 
@@ -91,7 +93,7 @@ public class StartTests : Play {
 		Assert.True(velocity.magnitude > 1f);
 		Run("key Escape 0.1");
 		Vector3 at = PlayerShip.transform.position;
-		Run("wait 2");
+		Run("click Pause", "wait 2"); // a second pause keeps the speed the first one saved
 		Assert.True(PauseManager.Paused);
 		Assert.Equal(at, PlayerShip.transform.position);
 		Assert.Equal(Vector2.zero, PlayerShip.rigid.velocity);

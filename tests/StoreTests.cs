@@ -27,16 +27,17 @@ public class StoreTests : Play {
 	[Fact]
 	public void LivesAreSoldForCreditsOnly() {
 		PlayerPrefs.SetInt("Credits", 40000);
+		PlayerPrefs.SetInt("Lives", 5); // extra lives saved by an earlier launch are kept
 		Boot();
 		Run("click Store");
 		Assert.True(Store.storeCanvas.activeSelf);
 		Assert.Contains("StoreCredits: cR: 40,000", Run("show"));
 		Run("click BuyThreeLives", "click BuyLife");
-		Assert.Equal(7, GameManager.Lives);
+		Assert.Equal(9, GameManager.Lives);
 		Assert.Equal(0, GameManager.Credits);
 		Assert.Contains("StoreCredits: cR: 0", Run("show"));
 		Run("click BuyLife", "click BuyThreeLives", "click Restore");
-		Assert.Equal(7, PlayerPrefs.GetInt("Lives"));
+		Assert.Equal(9, PlayerPrefs.GetInt("Lives"));
 		Assert.Contains("Credits: cR: 0", Run("show"));
 		Assert.False(Store.failedObject.activeSelf);
 		Run("click StoreClose");

@@ -292,6 +292,8 @@ namespace UnityEngine {
 			if (Time.frameCount > 0) Time.time += dt;
 			Time.frameCount++;
 			Time.deltaTime = dt;
+			// A load asked for in the last frame (or between frames) completes before this frame's scripts run.
+			if (pendingScene >= 0) LoadNow(pendingScene);
 			RunStarts();
 			float frameTime = Time.time;
 			while (Time.fixedTime + Time.fixedDeltaTime <= frameTime + 1e-4f) {
@@ -321,7 +323,6 @@ namespace UnityEngine {
 				pendingDestroy.Remove(d);
 				DestroyNow(d.obj);
 			}
-			if (pendingScene >= 0) LoadNow(pendingScene);
 		}
 
 		internal static void LoadNow(int index) {
@@ -388,8 +389,11 @@ namespace UnityEngine {
 	public static class EngineHost {
 		public static void RegisterScene(string name, Action build) { Engine.scenes.Add((name, build)); }
 
-		/// <summary>Loads a scene at once, as the engine does at launch.</summary>
-		public static void Boot(int index = 0) { Engine.LoadNow(index); }
+		/// <summary>Launches with a scene: it loads, starts and runs its first frame, as the engine does.</summary>
+		public static void Boot(int index = 0) {
+			Engine.pendingScene = index;
+			Engine.Frame();
+		}
 
 		public static void Frame() { Engine.Frame(); }
 		public static void Run(float seconds) {

@@ -14,7 +14,8 @@ namespace UnityEngine {
 		Vector3 localScl = Vector3.one;
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		// Kept unit length, as the engine keeps it, so turning vectors and Inverse stay exact.
+		public Quaternion localRotation { get { return localRot; } set { localRot = Quaternion.Normalize(value); } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
@@ -24,7 +25,7 @@ namespace UnityEngine {
 		}
 		public Quaternion rotation {
 			get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
-			set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale {
@@ -49,7 +50,7 @@ namespace UnityEngine {
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-			if (relativeTo == Space.Self) localRot = localRot * Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) localRotation = localRot * Quaternion.Euler(eulers);
 			else rotation = Quaternion.Euler(eulers) * rotation;
 		}
 		public void Translate(Vector3 v) { position += rotation * v; }
