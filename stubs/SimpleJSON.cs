@@ -1,6 +1,5 @@
 // Stand-in for the third-party SimpleJSON library (JSON.Parse, JSONNode, JSONArray), written from its callers and handed on to
 // System.Text.Json. A missing key gives an empty node (never null) that reads as "", 0 and false.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -38,7 +37,6 @@ namespace SimpleJSON {
 			}
 		}
 		public int Count => node is JsonArray a ? a.Count : node is JsonObject o ? o.Count : 0;
-		public IEnumerable<JSONNode> Children { get { for (int i = 0; i < Count; i++) yield return this[i]; } }
 
 		// The text of a string, number or bool; "" for an object, array, null or missing node.
 		public string Value {
@@ -52,7 +50,6 @@ namespace SimpleJSON {
 		}
 		public double AsDouble => double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0;
 		public int AsInt => (int)AsDouble;
-		public float AsFloat => (float)AsDouble;
 		// A JSON bool as is; a string is true unless empty or "false"; a number unless 0; anything else false.
 		public bool AsBool {
 			get {

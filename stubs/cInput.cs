@@ -11,19 +11,18 @@ public static class cInput {
 		axes.Clear();
 	}
 
-	public static void SetKey(string action, string primary, string secondary = "") {
+	public static void SetKey(string action, string primary, string secondary) {
 		actions[action] = new[] { primary, secondary };
 	}
 
-	// One action: 0..1 from it; two: -1 from the first, +1 from the second.
+	// An axis gives 0..1 from its first action.
 	public static void SetAxis(string axis, string negativeOrOnlyAction, string positiveAction = null) {
 		axes[axis] = positiveAction == null ? new[] { negativeOrOnlyAction } : new[] { negativeOrOnlyAction, positiveAction };
 	}
 
 	public static float GetAxis(string axis) {
 		if (!axes.TryGetValue(axis, out string[] a)) return 0f;
-		if (a.Length == 1) return GetKey(a[0]) ? 1f : 0f;
-		return (GetKey(a[1]) ? 1f : 0f) - (GetKey(a[0]) ? 1f : 0f);
+		return GetKey(a[0]) ? 1f : 0f;
 	}
 
 	public static bool GetKey(string action) { return Any(action, Input.GetKey); }

@@ -31,7 +31,7 @@ namespace GameServer {
 		static readonly string[] Modes = { "Single", "DailyMP", "WeeklyMP", "MonthlyMP" };
 		static readonly JsonSerializerOptions Out = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		class Ghost { public string uuid, name, mode, json; public int seed, score; public long seq; }
+		class Ghost { public string uuid, mode, json; public int seed, score; public long seq; }
 		class Score { public string uuid, name, mode; public int seed, level; public long seq; }
 
 		public Func<DateTime> Clock = () => DateTime.UtcNow;
@@ -45,7 +45,7 @@ namespace GameServer {
 		long seq;
 		HttpListener listener;
 
-		public void Start(int port = 0) {
+		public void Start(int port) {
 			for (int attempt = 0; ; attempt++) {
 				int p = port != 0 ? port : FreePort();
 				var l = new HttpListener();
@@ -210,7 +210,7 @@ namespace GameServer {
 			try { if (!(JsonNode.Parse(ghostText) is JsonObject)) return null; } catch (Exception) { return null; }
 			string name = Get(p, "name") ?? "";
 			ghosts.RemoveAll(g => g.uuid == uuid && g.mode == mode && g.seed == seed);
-			ghosts.Add(new Ghost { uuid = uuid, name = name, mode = mode, seed = seed, score = score, json = ghostText, seq = ++seq });
+			ghosts.Add(new Ghost { uuid = uuid, mode = mode, seed = seed, score = score, json = ghostText, seq = ++seq });
 			Record(uuid, name, mode, seed, score);
 			return new JsonObject { ["success"] = true };
 		}

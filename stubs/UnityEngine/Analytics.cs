@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Analytics {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
-
 	public static class Analytics {
 		public static readonly List<(string name, Dictionary<string, object> data)> Events = new List<(string, Dictionary<string, object>)>();
 
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) {
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) {
 			var data = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);
 			Events.Add((customEventName, data));
 			Debug.Log("Analytics event " + customEventName + ": " + string.Join(", ", data.Select(kv => kv.Key + "=" + kv.Value)));
-			return AnalyticsResult.Ok;
 		}
 	}
 }

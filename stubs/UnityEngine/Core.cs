@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public class Object {
 		static int nextId;
@@ -17,7 +17,6 @@ namespace UnityEngine {
 		string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -30,23 +29,17 @@ namespace UnityEngine {
 		public override bool Equals(object o) { return o is Object other ? this == other : o == null && IsNull(this); }
 		public override int GetHashCode() { return id; }
 
-		public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 		public static void DontDestroyOnLoad(Object obj) {
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.kept = true;
 		}
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation); }
 
 		public static Object FindObjectOfType(Type type) { return Engine.Live(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.Live(type).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Live(typeof(T)).Cast<T>().ToArray(); }
 	}
 
@@ -56,14 +49,12 @@ namespace UnityEngine {
 		internal bool isPrefab { get { return transformComponent.root.gameObject.prefabRoot; } }
 		internal Transform transformComponent;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types) {
 			this.name = name;
 			bool rect = types.Contains(typeof(RectTransform));
 			transformComponent = rect ? new RectTransform() : new Transform();
 			Attach(transformComponent);
 			Engine.Register(this);
-			foreach (Type t in types) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
 		}
 
 		internal void Attach(Component c) { c.owner = this; components.Add(c); }
@@ -105,14 +96,10 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			if (!Engine.Send(this, method, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			bool any = false;
-			for (Transform t = transform; t != null; t = t.parentTransform) any |= Engine.Send(t.gameObject, method, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + method + " has no receiver!");
+		// Every call passes DontRequireReceiver: a missing receiver stays silent.
+		public void SendMessage(string method, object value, SendMessageOptions options) { Engine.Send(this, method, value); }
+		public void SendMessageUpwards(string method, object value, SendMessageOptions options) {
+			for (Transform t = transform; t != null; t = t.parentTransform) Engine.Send(t.gameObject, method, value);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag) {
@@ -125,16 +112,14 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner.transformComponent; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public bool CompareTag(string t) { return owner.tag == t; }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(method, value, options); }
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(method, value, options); }
+		public void SendMessage(string method, object value, SendMessageOptions options) { owner.SendMessage(method, value, options); }
+		public void SendMessageUpwards(string method, object value, SendMessageOptions options) { owner.SendMessageUpwards(method, value, options); }
 	}
 
 	public class Behaviour : Component {
@@ -146,16 +131,13 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
-		public Coroutine StartCoroutine(string method, object value = null) {
+		public void StartCoroutine(IEnumerator routine) { Coroutines.Start(this, routine, null); }
+		public void StartCoroutine(string method, object value = null) {
 			MethodInfo m = Engine.FindMethod(GetType(), method, value);
-			if (m == null) { Debug.LogError("Coroutine '" + method + "' couldn't be started!"); return null; }
-			return Coroutines.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), method);
+			if (m == null) { Debug.LogError("Coroutine '" + method + "' couldn't be started!"); return; }
+			Coroutines.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), method);
 		}
 		public void StopCoroutine(string method) { Coroutines.Stop(this, r => r.methodName == method); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, r => r.stack.Contains(routine)); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, r => r.handle == routine); }
-		public void StopAllCoroutines() { Coroutines.Stop(this, r => true); }
 	}
 
 	public class YieldInstruction { }
@@ -165,23 +147,18 @@ namespace UnityEngine {
 	}
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class Coroutine : YieldInstruction { internal bool done; }
 
-	public abstract class CustomYieldInstruction : IEnumerator {
+	public abstract class CustomYieldInstruction {
 		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
 	}
 
 	/// <summary>Runs coroutines: each lives on the behaviour that started it and resumes by what it yielded.</summary>
 	internal static class Coroutines {
-		internal enum Wait { Frame, Seconds, Fixed, EndOfFrame, Custom, Routine }
+		internal enum Wait { Frame, Seconds, Fixed, EndOfFrame, Custom }
 
 		internal class Routine {
 			public MonoBehaviour owner;
-			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
-			public Coroutine handle = new Coroutine();
+			public IEnumerator body;
 			public string methodName;
 			public Wait wait;
 			public float until;
@@ -191,16 +168,14 @@ namespace UnityEngine {
 
 		internal static List<Routine> all = new List<Routine>();
 
-		public static Coroutine Start(MonoBehaviour owner, IEnumerator body, string name) {
+		public static void Start(MonoBehaviour owner, IEnumerator body, string name) {
 			if (!owner.gameObject.activeInHierarchy) {
 				Debug.LogWarning("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-				return new Coroutine { done = true };
+				return;
 			}
-			Routine r = new Routine { owner = owner, methodName = name };
-			r.stack.Push(body);
+			Routine r = new Routine { owner = owner, body = body, methodName = name };
 			all.Add(r);
 			Advance(r);
-			return r.handle;
 		}
 
 		public static void Stop(MonoBehaviour owner, Func<Routine, bool> which) {
@@ -211,36 +186,22 @@ namespace UnityEngine {
 			foreach (Routine r in all.ToArray()) if (ReferenceEquals(r.owner.gameObject, go)) Finish(r);
 		}
 
-		static void Finish(Routine r) {
-			all.Remove(r);
-			r.handle.done = true;
-			foreach (Routine p in all.ToArray()) if (p.wait == Wait.Routine && p.on == r.handle && all.Contains(p)) Advance(p);
-		}
+		static void Finish(Routine r) { all.Remove(r); }
 
 		static void Advance(Routine r) {
-			while (true) {
-				if (r.owner.destroyed || !all.Contains(r)) { Finish(r); return; }
-				IEnumerator top = r.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { Engine.Report(e); more = false; r.stack.Clear(); }
-				if (!all.Contains(r)) return;
-				if (!more) {
-					if (r.stack.Count > 0) r.stack.Pop();
-					if (r.stack.Count == 0) { Finish(r); return; }
-					continue;
-				}
-				object y = top.Current;
-				r.frame = Time.frameCount;
-				switch (y) {
-					case WaitForSeconds w: r.wait = Wait.Seconds; r.until = Time.time + w.seconds; return;
-					case WaitForFixedUpdate _: r.wait = Wait.Fixed; r.frame = Engine.fixedSteps; return;
-					case WaitForEndOfFrame _: r.wait = Wait.EndOfFrame; r.frame = Engine.inEndOfFrame ? Time.frameCount : Time.frameCount - 1; return;
-					case Coroutine c: if (c.done) continue; r.wait = Wait.Routine; r.on = c; return;
-					case CustomYieldInstruction ci: r.wait = Wait.Custom; r.on = ci; return;
-					case IEnumerator e: r.stack.Push(e); continue;
-					default: r.wait = Wait.Frame; return;
-				}
+			if (r.owner.destroyed || !all.Contains(r)) { Finish(r); return; }
+			bool more;
+			try { more = r.body.MoveNext(); }
+			catch (Exception e) { Engine.Report(e); more = false; }
+			if (!all.Contains(r)) return;
+			if (!more) { Finish(r); return; }
+			r.frame = Time.frameCount;
+			switch (r.body.Current) {
+				case WaitForSeconds w: r.wait = Wait.Seconds; r.until = Time.time + w.seconds; return;
+				case WaitForFixedUpdate _: r.wait = Wait.Fixed; r.frame = Engine.fixedSteps; return;
+				case WaitForEndOfFrame _: r.wait = Wait.EndOfFrame; r.frame = Engine.inEndOfFrame ? Time.frameCount : Time.frameCount - 1; return;
+				case CustomYieldInstruction ci: r.wait = Wait.Custom; r.on = ci; return;
+				default: r.wait = Wait.Frame; return;
 			}
 		}
 

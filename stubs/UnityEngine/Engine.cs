@@ -13,7 +13,7 @@ namespace UnityEngine {
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
 		internal static List<GameObject> built = new List<GameObject>();
-		internal static List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
+		internal static List<Object> pendingDestroy = new List<Object>();
 		internal static bool building, inEndOfFrame;
 		internal static int fixedSteps;
 		internal static int sceneIndex = -1, pendingScene = -1;
@@ -36,7 +36,6 @@ namespace UnityEngine {
 		internal static IEnumerable<Object> Live(Type type) {
 			foreach (GameObject go in objects.ToArray()) {
 				if (go.destroyed || go.isPrefab || !go.activeInHierarchy) continue;
-				if (type == typeof(GameObject)) { yield return go; continue; }
 				foreach (Component c in go.components.ToArray()) if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
 			}
 		}
@@ -66,22 +65,19 @@ namespace UnityEngine {
 			return found;
 		}
 
-		internal static bool Call(MonoBehaviour mb, string name, object arg = null) {
+		internal static void Call(MonoBehaviour mb, string name, object arg = null) {
 			MethodInfo m = FindMethod(mb.GetType(), name, arg);
-			if (m == null) return false;
+			if (m == null) return;
 			try {
 				object result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg });
 				if (result is IEnumerator routine && mb.gameObject.activeInHierarchy) mb.StartCoroutine(routine);
 			}
 			catch (Exception e) { Report(e); }
-			return true;
 		}
 
 		/// <summary>Sends a message to every script of the object, enabled or not.</summary>
-		internal static bool Send(GameObject go, string message, object arg) {
-			bool any = false;
-			foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) any |= Call(mb, message, arg);
-			return any;
+		internal static void Send(GameObject go, string message, object arg) {
+			foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) Call(mb, message, arg);
 		}
 
 		// ---- lifecycle ----
@@ -90,7 +86,6 @@ namespace UnityEngine {
 				pendingStart.Add(mb);
 				if (!building && !c.gameObject.isPrefab && c.gameObject.activeInHierarchy) Wake(mb);
 			}
-			else if (c is Behaviour b && !building && !c.gameObject.isPrefab && c.gameObject.activeInHierarchy) Enabled(b, true);
 		}
 
 		static void Wake(MonoBehaviour mb) {
@@ -106,7 +101,6 @@ namespace UnityEngine {
 				foreach (Component c in go.components.ToArray()) {
 					if (c.destroyed || !go.activeInHierarchy) continue;
 					if (c is MonoBehaviour mb) Wake(mb);
-					else if (c is Behaviour b) Enabled(b, true);
 				}
 		}
 
@@ -116,16 +110,9 @@ namespace UnityEngine {
 			foreach (GameObject go in gos) {
 				foreach (Component c in go.components.ToArray()) {
 					if (c is MonoBehaviour mb && mb.awoken && mb.enabledFlag) Call(mb, "OnDisable");
-					else if (c is Behaviour b && !(c is MonoBehaviour) && b.enabledFlag) Enabled(b, false);
 				}
 				Coroutines.StopOn(go);
 			}
-		}
-
-		// Engine behaviours (EventSystem, ...) get their OnEnable/OnDisable like scripts.
-		static void Enabled(Behaviour b, bool on) {
-			MethodInfo m = b.GetType().GetMethod(on ? "OnEnable" : "OnDisable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m != null && m.GetParameters().Length == 0) try { m.Invoke(b, null); } catch (Exception e) { Report(e); }
 		}
 
 		internal static void SetActive(GameObject go, bool value) {
@@ -140,11 +127,7 @@ namespace UnityEngine {
 			if (b.enabledFlag == value) return;
 			b.enabledFlag = value;
 			if (b.gameObject.isPrefab || building || !b.gameObject.activeInHierarchy) return;
-			if (b is MonoBehaviour mb) {
-				if (!mb.awoken) return;
-				Call(mb, value ? "OnEnable" : "OnDisable");
-			}
-			else Enabled(b, value);
+			if (b is MonoBehaviour mb && mb.awoken) Call(mb, value ? "OnEnable" : "OnDisable");
 		}
 
 		internal static RectTransform MakeRect(GameObject go) {
@@ -165,9 +148,9 @@ namespace UnityEngine {
 		}
 
 		// ---- destroy ----
-		internal static void Destroy(Object obj, float t) {
+		internal static void Destroy(Object obj) {
 			if (ReferenceEquals(obj, null) || obj.destroyed) return;
-			pendingDestroy.Add((obj, Time.time + t));
+			pendingDestroy.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj) {
@@ -200,13 +183,12 @@ namespace UnityEngine {
 		}
 
 		// ---- instantiate ----
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation) {
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
 			if (ReferenceEquals(original, null) || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = CopyTree(source, map);
 			copy.name = source.name + "(Clone)";
-			if (parent != null) copy.transform.SetParent(parent, false);
 			if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
 			foreach (Object o in map.Values) if (o is Component c && !(c is Transform)) Remap(c, map);
 			foreach (Object o in map.Values) if (o is MonoBehaviour mb) pendingStart.Add(mb);
@@ -271,8 +253,8 @@ namespace UnityEngine {
 			}
 		}
 
-		static void Broadcast(string message, object arg = null) {
-			foreach (MonoBehaviour mb in Running().ToArray()) if (mb.isActiveAndEnabled && !mb.destroyed) Call(mb, message, arg);
+		static void Broadcast(string message) {
+			foreach (MonoBehaviour mb in Running().ToArray()) if (mb.isActiveAndEnabled && !mb.destroyed) Call(mb, message);
 		}
 
 		static void RunStarts() {
@@ -288,7 +270,6 @@ namespace UnityEngine {
 		internal static void Frame() {
 			float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 			Input.NewFrame();
-			GUI.NewFrame();
 			if (Time.frameCount > 0) Time.time += dt;
 			Time.frameCount++;
 			Time.deltaTime = dt;
@@ -318,10 +299,9 @@ namespace UnityEngine {
 			inEndOfFrame = true;
 			Coroutines.Resume(Coroutines.Wait.EndOfFrame);
 			inEndOfFrame = false;
-			foreach (var d in pendingDestroy.ToArray()) {
-				if (d.at > Time.time + 1e-4f) continue;
+			foreach (Object d in pendingDestroy.ToArray()) {
 				pendingDestroy.Remove(d);
-				DestroyNow(d.obj);
+				DestroyNow(d);
 			}
 		}
 
@@ -329,7 +309,7 @@ namespace UnityEngine {
 			pendingScene = -1;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && !go.isPrefab && go.transform.parentTransform == null && !go.kept) DestroyNow(go);
-			pendingDestroy.RemoveAll(d => d.obj.destroyed);
+			pendingDestroy.RemoveAll(d => d.destroyed);
 			sceneIndex = index;
 			building = true;
 			built.Clear();
@@ -350,19 +330,15 @@ namespace UnityEngine {
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float fixedTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static int frameCount { get; internal set; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, LinuxPlayer }
 
 	public static class Application {
 		public static int targetFrameRate { get; set; } = 30;
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isEditor { get { return false; } }
 		internal static bool quitting;
 		public static void Quit() { quitting = true; }
 	}
@@ -375,14 +351,12 @@ namespace UnityEngine {
 	public struct LayerMask {
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Ship", "LandingPad", "IonCloud", "EnemyProjectile", "MeteorShower" };
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] ?? "" : ""; }
 	}
 
-	/// <summary>A bundle of named assets; the start fills one by name where a script loads from it.</summary>
+	/// <summary>A bundle of named assets; the start loads none (it builds the assets in code), so a bundle holds nothing.</summary>
 	public class AssetBundle : Object {
-		public Dictionary<string, Object> assets = new Dictionary<string, Object>();
-		public string[] GetAllAssetNames() { return assets.Keys.ToArray(); }
-		public T LoadAsset<T>(string assetName) where T : Object { return assets.TryGetValue(assetName, out Object o) ? o as T : null; }
+		public string[] GetAllAssetNames() { return new string[0]; }
+		public T LoadAsset<T>(string assetName) where T : Object { return null; }
 	}
 
 	/// <summary>The host's side of the stand-in: what the engine itself does for the game, driven by the start and the tests.</summary>
@@ -390,7 +364,7 @@ namespace UnityEngine {
 		public static void RegisterScene(string name, Action build) { Engine.scenes.Add((name, build)); }
 
 		/// <summary>Launches with a scene: it loads, starts and runs its first frame, as the engine does.</summary>
-		public static void Boot(int index = 0) {
+		public static void Boot(int index) {
 			Engine.pendingScene = index;
 			Engine.Frame();
 		}
@@ -434,7 +408,6 @@ namespace UnityEngine.SceneManagement {
 	public struct Scene {
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool IsValid() { return buildIndex >= 0; }
 	}
 
 	public static class SceneManager {

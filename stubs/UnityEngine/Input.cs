@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Stationary, Ended }
 
 	public struct Touch {
 		public int fingerId { get; set; }
@@ -20,11 +20,8 @@ namespace UnityEngine {
 		static string[] joysticks = new string[0];
 
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
-		public static int touchCount { get { return touchList.Length; } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 		public static bool GetKey(string name) { return now.Contains(name); }
 		public static bool GetKeyDown(string name) { return now.Contains(name) && !before.Contains(name); }
-		public static bool GetKeyUp(string name) { return before.Contains(name) && !now.Contains(name); }
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
 
 		internal static void SetKey(string name, bool down) { if (down) held.Add(name); else held.Remove(name); }

@@ -11,11 +11,11 @@ using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine {
 	public static class JsonUtility {
-		static readonly JsonSerializerOptions plain = Make(false), pretty = Make(true);
+		static readonly JsonSerializerOptions plain = Make();
 
-		static JsonSerializerOptions Make(bool indent) {
+		static JsonSerializerOptions Make() {
 			var o = new JsonSerializerOptions {
-				WriteIndented = indent, IndentSize = 4, IncludeFields = true,
+				IncludeFields = true,
 				AllowTrailingCommas = true, ReadCommentHandling = JsonCommentHandling.Skip,
 				Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
 				TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { Fields } }
@@ -77,8 +77,8 @@ namespace UnityEngine {
 			return c != null ? c.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
 		}
 
-		public static string ToJson(object obj, bool prettyPrint = false) {
-			return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain);
+		public static string ToJson(object obj) {
+			return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), plain);
 		}
 
 		public static T FromJson<T>(string json) {

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
-	public enum ForceMode2D { Force, Impulse }
-
 	public class Rigidbody2D : Component {
 		public Vector2 velocity;
 		public float angularVelocity, drag, angularDrag = 0.05f, mass = 1f;
@@ -23,36 +21,28 @@ namespace UnityEngine {
 			set { transform.rotation = Quaternion.Euler(0f, 0f, value); }
 		}
 
-		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) {
-			if (mode == ForceMode2D.Impulse) velocity += f / mass;
-			else force += f;
-		}
+		public void AddForce(Vector2 f) { force += f; }
 		// The force is given in the body's own frame.
-		public void AddRelativeForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { AddForce(transform.TransformDirection(f), mode); }
+		public void AddRelativeForce(Vector2 f) { AddForce(transform.TransformDirection(f)); }
 		public void MoveRotation(float angle) { rotation = angle; }
 	}
 
 	public class Rigidbody : Component {
-		public Vector3 velocity;
 		public bool isKinematic;
 	}
 
-	public class Collider : Component {
-		public bool enabled = true, isTrigger;
-		public Rigidbody attachedRigidbody { get { return PhysicsWorld.Above<Rigidbody>(transform); } }
-	}
+	public class Collider : Component { }
 
 	public class SphereCollider : Collider {
 		public float radius = 0.5f;
-		public Vector3 center;
 	}
 
-	public class Collider2D : Behaviour {
+	public abstract class Collider2D : Behaviour {
 		public bool isTrigger;
 		public Vector2 offset;
 		// The nearest body at or above the collider; none means a static collider.
 		public Rigidbody2D attachedRigidbody { get { return PhysicsWorld.Above<Rigidbody2D>(transform); } }
-		internal virtual PhysicsWorld.Shape Shape() { return new PhysicsWorld.Shape { c = transform.TransformPoint(offset) }; }
+		internal abstract PhysicsWorld.Shape Shape();
 	}
 
 	public class CircleCollider2D : Collider2D {
@@ -77,56 +67,41 @@ namespace UnityEngine {
 	}
 
 	public struct ContactPoint2D {
-		public Collider2D collider { get; internal set; }       // the other side's collider
 		public Collider2D otherCollider { get; internal set; }  // the receiver's own collider
-		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }            // points from the other side towards the receiver
 	}
 
 	public class Collision2D {
 		public Collider2D collider { get; internal set; }
-		public Rigidbody2D rigidbody { get; internal set; }
 		public Vector2 relativeVelocity { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public class Collision {
-		public Collider collider { get; internal set; }
 		public Vector3 relativeVelocity { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public struct RaycastHit2D {
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D {
-		public const int DefaultRaycastLayers = -5;
 		// The layer collision matrix: bit b of ignored[a] set means layers a and b never touch.
 		internal static readonly int[] ignored = new int[32];
 
-		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) {
-			if (ignore) { ignored[a] |= 1 << b; ignored[b] |= 1 << a; }
-			else { ignored[a] &= ~(1 << b); ignored[b] &= ~(1 << a); }
-		}
+		public static void IgnoreLayerCollision(int a, int b) { ignored[a] |= 1 << b; ignored[b] |= 1 << a; }
 
 		// Nearest solid collider on the mask along the ray; a ray starting inside a collider hits it at distance 0.
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) {
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) {
 			var hit = new RaycastHit2D();
 			if (direction.sqrMagnitude < 1e-12f) return hit;
 			Vector2 d = direction.normalized;
 			foreach (var c in Engine.Live<Collider2D>()) {
 				if (!c.enabled || c.isTrigger || (layerMask & 1 << c.gameObject.layer) == 0) continue;
-				if (PhysicsWorld.Ray(c.Shape(), origin, d, out float t, out Vector2 n) && t <= distance && (hit.collider == null || t < hit.distance))
-					hit = new RaycastHit2D { collider = c, distance = t, point = origin + d * t, normal = n };
+				if (PhysicsWorld.Ray(c.Shape(), origin, d, out float t) && t <= distance && (hit.collider == null || t < hit.distance))
+					hit = new RaycastHit2D { collider = c, distance = t };
 			}
 			return hit;
 		}
@@ -210,7 +185,7 @@ namespace UnityEngine {
 					if ((shapes[j].c - shapes[i].c).magnitude > shapes[i].bound + shapes[j].bound + Skin) continue;
 					bool trig = A.isTrigger || B.isTrigger;
 					pairs2.TryGetValue((A, B), out Pair p);
-					float depth = Overlap(shapes[i], shapes[j], out Vector2 nrm, out Vector2 pt);
+					float depth = Overlap(shapes[i], shapes[j], out Vector2 nrm);
 					if (depth <= (p != null && !trig ? -Skin : 0f)) continue;
 					bool enter = p == null;
 					if (enter) pairs2[(A, B)] = p = new Pair { a = A.gameObject, ab = Go(ba), b = B.gameObject, bb = Go(bb), ca = A, cb = B, trigger = trig };
@@ -223,10 +198,10 @@ namespace UnityEngine {
 					}
 					Vector2 va = ba != null ? ba.velocity : Vector2.zero, vb = bb != null ? bb.velocity : Vector2.zero;
 					if (enter) {
-						Post(p.a, p.ab, "OnCollisionEnter2D", new Collision2D { collider = B, rigidbody = bb, relativeVelocity = vb - va,
-							contacts = new[] { new ContactPoint2D { collider = B, otherCollider = A, point = pt, normal = -nrm } } });
-						Post(p.b, p.bb, "OnCollisionEnter2D", new Collision2D { collider = A, rigidbody = ba, relativeVelocity = va - vb,
-							contacts = new[] { new ContactPoint2D { collider = A, otherCollider = B, point = pt, normal = nrm } } });
+						Post(p.a, p.ab, "OnCollisionEnter2D", new Collision2D { collider = B, relativeVelocity = vb - va,
+							contacts = new[] { new ContactPoint2D { otherCollider = A } } });
+						Post(p.b, p.bb, "OnCollisionEnter2D", new Collision2D { collider = A, relativeVelocity = va - vb,
+							contacts = new[] { new ContactPoint2D { otherCollider = B } } });
 					}
 					if (depth <= 0f) continue;
 					// Push the moving side(s) apart along the normal and take away the velocity into the contact.
@@ -258,7 +233,7 @@ namespace UnityEngine {
 
 		// Spheres report OnCollisionEnter once per contact to both sides; nothing is pushed.
 		static void Contacts3D() {
-			var sph = Engine.Live<SphereCollider>().FindAll(s => s.enabled && !s.isTrigger);
+			var sph = Engine.Live<SphereCollider>();
 			int n = sph.Count;
 			var c = new Vector3[n];
 			var r = new float[n];
@@ -268,10 +243,10 @@ namespace UnityEngine {
 			for (int i = 0; i < n; i++) {
 				Transform t = sph[i].transform;
 				Vector3 s = t.lossyScale;
-				c[i] = t.TransformPoint(sph[i].center);
+				c[i] = t.position;
 				r[i] = sph[i].radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
 				Rigidbody rb3 = Above<Rigidbody>(t);
-				if (rb3 != null) { body[i] = rb3; vel[i] = rb3.velocity; moving[i] = !rb3.isKinematic; continue; }
+				if (rb3 != null) { body[i] = rb3; moving[i] = !rb3.isKinematic; continue; }
 				Rigidbody2D rb2 = Above<Rigidbody2D>(t);
 				if (rb2 != null) { body[i] = rb2; vel[i] = rb2.velocity; moving[i] = !rb2.isKinematic; }
 			}
@@ -282,8 +257,8 @@ namespace UnityEngine {
 					var key = ((Component)sph[i], (Component)sph[j]);
 					if (pairs3.TryGetValue(key, out Pair p)) { p.seen = stamp; continue; }
 					pairs3[key] = p = new Pair { a = sph[i].gameObject, ab = Go(body[i]), b = sph[j].gameObject, bb = Go(body[j]), seen = stamp };
-					Post(p.a, p.ab, "OnCollisionEnter", new Collision { collider = sph[j], relativeVelocity = vel[j] - vel[i] });
-					Post(p.b, p.bb, "OnCollisionEnter", new Collision { collider = sph[i], relativeVelocity = vel[i] - vel[j] });
+					Post(p.a, p.ab, "OnCollisionEnter", new Collision { relativeVelocity = vel[j] - vel[i] });
+					Post(p.b, p.bb, "OnCollisionEnter", new Collision { relativeVelocity = vel[i] - vel[j] });
 				}
 			}
 			foreach (var key in new List<(Component, Component)>(pairs3.Keys))
@@ -291,12 +266,11 @@ namespace UnityEngine {
 		}
 
 		// Signed overlap depth of two shapes (negative when apart); the normal points from a to b.
-		static float Overlap(in Shape a, in Shape b, out Vector2 n, out Vector2 pt) {
+		static float Overlap(in Shape a, in Shape b, out Vector2 n) {
 			if (!a.box && !b.box) {
 				Vector2 d = b.c - a.c;
 				float dist = d.magnitude;
 				n = dist > 1e-6f ? d / dist : Vector2.up;
-				pt = a.c + n * a.r;
 				return a.r + b.r - dist;
 			}
 			if (a.box && b.box) {
@@ -308,10 +282,9 @@ namespace UnityEngine {
 					float s = Vector2.Dot(d, ax), o = Extent(a, ax) + Extent(b, ax) - Mathf.Abs(s);
 					if (o < best) { best = o; n = ax * Mathf.Sign(s); }
 				}
-				pt = (a.c + b.c) * 0.5f;
 				return best;
 			}
-			float depth = a.box ? CircleBox(b, a, out n, out pt) : CircleBox(a, b, out n, out pt);
+			float depth = a.box ? CircleBox(b, a, out n) : CircleBox(a, b, out n);
 			if (a.box) n = -n;
 			return depth;
 		}
@@ -319,7 +292,7 @@ namespace UnityEngine {
 		static float Extent(in Shape s, Vector2 ax) { return s.hx * Mathf.Abs(Vector2.Dot(s.u, ax)) + s.hy * Mathf.Abs(Vector2.Dot(s.v, ax)); }
 
 		// Circle c against turned box b; the normal points from the circle to the box.
-		static float CircleBox(in Shape c, in Shape b, out Vector2 n, out Vector2 pt) {
+		static float CircleBox(in Shape c, in Shape b, out Vector2 n) {
 			Vector2 d = c.c - b.c;
 			float lx = Vector2.Dot(d, b.u), ly = Vector2.Dot(d, b.v);
 			if (Mathf.Abs(lx) <= b.hx && Mathf.Abs(ly) <= b.hy) {
@@ -328,21 +301,18 @@ namespace UnityEngine {
 				Vector2 side = px < py ? b.u * Mathf.Sign(lx) : b.v * Mathf.Sign(ly);
 				float m = Mathf.Min(px, py);
 				n = -side;
-				pt = c.c + side * m;
 				return m + c.r;
 			}
 			Vector2 q = b.c + b.u * Mathf.Clamp(lx, -b.hx, b.hx) + b.v * Mathf.Clamp(ly, -b.hy, b.hy);
 			Vector2 e = q - c.c;
 			float dist = e.magnitude;
 			n = e / dist;
-			pt = q;
 			return c.r - dist;
 		}
 
-		// Ray (unit direction d) against a shape: distance t along it and the surface normal; inside gives t = 0.
-		internal static bool Ray(in Shape s, Vector2 o, Vector2 d, out float t, out Vector2 n) {
+		// Ray (unit direction d) against a shape: distance t along it; inside gives t = 0.
+		internal static bool Ray(in Shape s, Vector2 o, Vector2 d, out float t) {
 			t = 0f;
-			n = -d;
 			if (!s.box) {
 				Vector2 m = o - s.c;
 				float b = Vector2.Dot(m, d), c = m.sqrMagnitude - s.r * s.r;
@@ -350,7 +320,6 @@ namespace UnityEngine {
 				float disc = b * b - c;
 				if (b > 0f || disc < 0f) return false;
 				t = -b - Mathf.Sqrt(disc);
-				n = (o + d * t - s.c) / s.r;
 				return true;
 			}
 			Vector2 rel = o - s.c;
@@ -364,7 +333,7 @@ namespace UnityEngine {
 				}
 				float near = (-h - p) / q, far = (h - p) / q;
 				if (near > far) { float x = near; near = far; far = x; }
-				if (near > t) { t = near; n = ax * -Mathf.Sign(q); }
+				if (near > t) t = near;
 				t1 = Mathf.Min(t1, far);
 				if (t > t1) return false;
 			}

@@ -41,14 +41,12 @@ namespace UnityEngine {
 
 		public static bool HasKey(string key) { return Keys.ContainsKey(key); }
 		// A key of another type reads as the default, as in the engine.
-		public static int GetInt(string key, int defaultValue = 0) { return Keys.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Keys.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { return Keys.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
+		public static int GetInt(string key) { return Keys.TryGetValue(key, out var v) && v is int i ? i : 0; }
+		public static float GetFloat(string key) { return Keys.TryGetValue(key, out var v) && v is float f ? f : 0f; }
+		public static string GetString(string key) { return Keys.TryGetValue(key, out var v) && v is string s ? s : ""; }
 		public static void SetInt(string key, int value) { Keys[key] = value; }
 		public static void SetFloat(string key, float value) { Keys[key] = value; }
 		public static void SetString(string key, string value) { Keys[key] = value ?? ""; }
-		public static void DeleteKey(string key) { Keys.Remove(key); }
-		public static void DeleteAll() { Keys.Clear(); }
 
 		public static void Save() {
 			var o = new JsonObject();

@@ -10,10 +10,10 @@ namespace UnityEngine.Purchasing.Extension {
 }
 
 namespace UnityEngine.Purchasing {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum ProductType { Consumable }
+	public enum PurchaseProcessingResult { Complete }
+	public enum InitializationFailureReason { }
+	public enum PurchaseFailureReason { PaymentDeclined }
 
 	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
 	public static class GooglePlay { public const string Name = "GooglePlay"; }
@@ -23,18 +23,15 @@ namespace UnityEngine.Purchasing {
 		public static StandardPurchasingModule Instance() { return instance; }
 	}
 
-	// Store name -> store-specific id.
-	public class IDs : IEnumerable<KeyValuePair<string, string>> {
-		readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-		public void Add(string id, string store) { ids[store] = id; }
-		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
-		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+	// Store name -> store-specific id; no store exists, so none is kept.
+	public class IDs : IEnumerable {
+		public void Add(string id, string store) { }
+		IEnumerator IEnumerable.GetEnumerator() { yield break; }
 	}
 
 	public class ProductDefinition {
 		public readonly string id;
-		public readonly ProductType type;
-		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+		public ProductDefinition(string id) { this.id = id; }
 	}
 
 	public class Product {
@@ -54,7 +51,7 @@ namespace UnityEngine.Purchasing {
 		public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs) {
 			products.RemoveAll(p => p.id == id);
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -66,7 +63,6 @@ namespace UnityEngine.Purchasing {
 
 	public interface IStoreListener {
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
@@ -112,9 +108,7 @@ namespace UnityEngine.Purchasing {
 			var due = queue.FindAll(q => q.frame != Time.frameCount);
 			queue.RemoveAll(q => q.frame != Time.frameCount);
 			foreach (var (store, product, _) in due) {
-				if (product == null || !product.availableToPurchase || !store.products.all.Contains(product)) {
-					store.listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-				} else if (approveNext) {
+				if (approveNext) {
 					approveNext = false;
 					store.listener.ProcessPurchase(new PurchaseEventArgs(product));
 				} else {

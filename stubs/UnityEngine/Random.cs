@@ -4,14 +4,12 @@ using System;
 namespace UnityEngine {
 	public static class Random {
 		static uint s0, s1, s2, s3;
-		static int lastSeed;
 		static Random() { InitState(Environment.TickCount); } // the engine also starts from an arbitrary seed
 
 		public static void InitState(int seed) {
-			lastSeed = seed;
 			s0 = (uint)seed; s1 = s0 * 1812433253u + 1u; s2 = s1 * 1812433253u + 1u; s3 = s2 * 1812433253u + 1u;
 		}
-		public static int seed { get => lastSeed; set => InitState(value); }
+		public static int seed { set => InitState(value); }
 
 		static uint Next() {
 			uint t = s0 ^ (s0 << 11);

@@ -1,13 +1,11 @@
 // Stand-in for the engine's rendering, assets, camera, audio, immediate GUI and inspector attributes: state only, nothing drawn or heard.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled { get; set; } = true;
 		// Set by the core's visibility pass each frame.
 		internal bool visible;
-		public bool isVisible { get { return visible; } }
 	}
 
 	public class MeshRenderer : Renderer {
@@ -17,31 +15,25 @@ namespace UnityEngine {
 
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class LineRenderer : Renderer {
-		Vector3[] points = new Vector3[0];
+		int length;
 		public bool useWorldSpace = true;
-		public Color startColor = Color.white, endColor = Color.white;
-		public int positionCount { get { return points.Length; } set { Array.Resize(ref points, Math.Max(0, value)); } }
+		public int positionCount { get { return length; } set { length = Math.Max(0, value); } }
 		public void SetVertexCount(int count) { positionCount = count; }
-		public void SetPosition(int index, Vector3 position) { points[index] = position; }
-		public Vector3 GetPosition(int index) { return points[index]; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetPosition(int index, Vector3 position) { }
+		public void SetColors(Color start, Color end) { }
 	}
 
 	public class TrailRenderer : Renderer {
 		public float time = 5f;
 	}
 
-	public class Texture : Object {
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture {
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public sealed class Sprite : Object {
@@ -54,8 +46,7 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public bool orthographic;
-		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		public float orthographicSize = 5f, fieldOfView = 60f, farClipPlane = 1000f;
 		// Looked up each time: the camera on the active object tagged MainCamera.
 		public static Camera main {
 			get {
@@ -65,15 +56,9 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Light : Behaviour {
-		public Color color = Color.white;
-		public float intensity = 1f;
-	}
-
 	public class ParticleSystem : Component {
 		// Radius of the emission shape; the physics stand-in sends particle collisions inside it.
 		public float radius = 1f;
-		public float shapeRadius { get { return radius; } set { radius = value; } }
 	}
 
 	public sealed class AudioClip : Object {
@@ -86,20 +71,18 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f, pitch = 1f;
 		bool playing, paused;
-		float start, pausedAt, shotsEnd;
+		float start, pausedAt;
 
 		float Elapsed { get { return (paused ? pausedAt : Time.time) - start; } }
-		float Duration(AudioClip c) { return c.length / Math.Abs(pitch); }
 		bool ClipRunning {
 			get {
-				if (playing && !loop && (clip == null || Elapsed >= Duration(clip))) playing = false;
+				if (playing && !loop && (clip == null || Elapsed >= clip.length)) playing = false;
 				return playing;
 			}
 		}
 
-		public bool isPlaying { get { return !paused && (ClipRunning || Time.time < shotsEnd); } }
+		public bool isPlaying { get { return !paused && ClipRunning; } }
 
 		public void Play() {
 			playing = clip != null;
@@ -110,7 +93,6 @@ namespace UnityEngine {
 		public void Stop() {
 			if (ClipRunning) Say("stop");
 			playing = paused = false;
-			shotsEnd = 0f;
 		}
 		public void Pause() {
 			if (paused) return;
@@ -122,28 +104,18 @@ namespace UnityEngine {
 			if (!paused) return;
 			paused = false;
 			start += Time.time - pausedAt;
-			shotsEnd += Time.time - pausedAt;
 			if (ClipRunning) Say("resume");
 		}
 
 		// The speaker: one short line in the log for each clip that starts, stops, pauses or resumes.
 		void Say(string what) { Debug.Log("Audio: " + what + " " + clip.name + (loop ? " (loop)" : "")); }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {
-			if (clip == null) return;
-			shotsEnd = Math.Max(shotsEnd, Time.time + Duration(clip));
-		}
 	}
 
-	// Immediate-mode GUI: DrawTexture records this frame's draws; GUI.color persists across frames.
+	// Immediate-mode GUI: DrawTexture draws nothing; GUI.color persists across frames.
 	public static class GUI {
-		static readonly List<(Rect rect, Texture texture, Color color, int depth)> draws = new List<(Rect, Texture, Color, int)>();
 		public static Color color = Color.white;
 		public static int depth;
-		public static IReadOnlyList<(Rect rect, Texture texture, Color color, int depth)> Draws { get { return draws; } }
-		public static void DrawTexture(Rect position, Texture image) {
-			if (image != null) draws.Add((position, image, color, depth));
-		}
-		internal static void NewFrame() { draws.Clear(); }
+		public static void DrawTexture(Rect position, Texture image) { }
 	}
 
 	// Editor-only drawing: nothing happens in a player.
@@ -159,7 +131,6 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute {
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 }

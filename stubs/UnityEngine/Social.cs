@@ -5,14 +5,9 @@ using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms {
-	public interface IUserProfile {
+	public interface ILocalUser {
 		string userName { get; }
 		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile {
-		bool authenticated { get; }
-		void Authenticate(Action<bool> callback);
 	}
 }
 
@@ -22,8 +17,6 @@ namespace UnityEngine {
 			// Read at each access: tests change the variables.
 			public string userName => Environment.GetEnvironmentVariable("PLAYER_NAME") is string s && s != "" ? s : "Player";
 			public string id => Environment.GetEnvironmentVariable("PLAYER_ID") is string s && s != "" ? s : "local-player";
-			public bool authenticated => true;
-			public void Authenticate(Action<bool> callback) { callback?.Invoke(true); }
 		}
 
 		static readonly LocalUser user = new LocalUser();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public class Transform : Component, IEnumerable {
 		internal Transform parentTransform;
@@ -17,7 +17,6 @@ namespace UnityEngine {
 		// Kept unit length, as the engine keeps it, so turning vectors and Inverse stay exact.
 		public Quaternion localRotation { get { return localRot; } set { localRot = Quaternion.Normalize(value); } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
 		public Vector3 position {
 			get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
@@ -27,14 +26,14 @@ namespace UnityEngine {
 			get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 		public Vector3 lossyScale {
 			get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
 		}
 
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 v = localRot * Vector3.Scale(p, localScl) + localPos;
@@ -50,12 +49,10 @@ namespace UnityEngine {
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-			if (relativeTo == Space.Self) localRotation = localRot * Quaternion.Euler(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
+			localRotation = localRot * Quaternion.Euler(eulers);
 		}
-		public void Translate(Vector3 v) { position += rotation * v; }
 
-		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+		public Transform parent { get { return parentTransform; } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
@@ -81,13 +78,6 @@ namespace UnityEngine {
 			parentTransform.children.Remove(this);
 			parentTransform.children.Insert(0, this);
 		}
-		public void SetAsLastSibling() {
-			if (parentTransform == null) return;
-			parentTransform.children.Remove(this);
-			parentTransform.children.Add(this);
-		}
-
-		public Transform Find(string n) { return children.Find(c => c.name == n); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
@@ -96,10 +86,8 @@ namespace UnityEngine {
 		public enum Axis { Horizontal, Vertical }
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		public Vector2 anchoredPosition {
-			get { return localPosition; }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
-		public Rect rect { get { return new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y); } }
 		public void SetSizeWithCurrentAnchors(Axis axis, float size) {
 			if (axis == Axis.Horizontal) sizeDelta.x = size;
 			else sizeDelta.y = size;

@@ -6,13 +6,11 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	// Listeners live in a list; Invoke calls a snapshot, so listeners may add or remove during a call.
+	// Listeners live in a list; Invoke calls a snapshot, so listeners may add listeners during a call.
 	[Serializable]
 	public abstract class UnityEventBase {
 		internal List<Delegate> calls = new List<Delegate>();
 		protected void Add(Delegate d) { calls.Add(d); }
-		protected void Remove(Delegate d) { calls.RemoveAll(c => c.Equals(d)); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		// For Instantiate: a copy gets its own list holding the same listeners.
 		internal UnityEventBase Clone() {
 			var e = (UnityEventBase)MemberwiseClone();
@@ -24,14 +22,12 @@ namespace UnityEngine.Events {
 	[Serializable]
 	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase {
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
 	}
 }
@@ -42,19 +38,14 @@ namespace UnityEngine.EventSystems {
 	public class EventSystem : UIBehaviour {
 		// Enabled systems in enabling order; current is the first live one.
 		static readonly List<EventSystem> systems = new List<EventSystem>();
-		GameObject selected;
 
 		public static EventSystem current {
 			get {
 				systems.RemoveAll(s => s == null);
 				return systems.Count > 0 ? systems[0] : null;
 			}
-			set {
-				if (systems.Remove(value)) systems.Insert(0, value);
-			}
 		}
-		public GameObject currentSelectedGameObject { get { return selected; } }
-		public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
+		public void SetSelectedGameObject(GameObject selected) { }
 
 		protected virtual void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
 		protected virtual void OnDisable() { systems.Remove(this); }
@@ -64,8 +55,6 @@ namespace UnityEngine.EventSystems {
 namespace UnityEngine.UI {
 	using UnityEngine.Events;
 	using UnityEngine.EventSystems;
-
-	public class Canvas : Behaviour { }
 
 	public abstract class Graphic : UIBehaviour {
 		public virtual Color color { get; set; } = Color.white;
@@ -80,9 +69,7 @@ namespace UnityEngine.UI {
 	}
 
 	public class Image : MaskableGraphic {
-		float fill = 1f;
 		public Sprite sprite { get; set; }
-		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 	}
 
 	public class Selectable : UIBehaviour {
@@ -91,24 +78,20 @@ namespace UnityEngine.UI {
 
 	public class Button : Selectable {
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 
 	public class Slider : Selectable {
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
-		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-		float min, max = 1f, current;
-		bool whole;
+		public SliderEvent onValueChanged { get; } = new SliderEvent();
+		float max = 1f, current;
 
-		public float minValue { get { return min; } set { if (min != value) { min = value; Set(current); } } }
 		public float maxValue { get { return max; } set { if (max != value) { max = value; Set(current); } } }
-		public bool wholeNumbers { get { return whole; } set { if (whole != value) { whole = value; Set(current); } } }
 		public virtual float value { get { return current; } set { Set(value); } }
 
-		// Clamped to the range (rounded with wholeNumbers); a change raises onValueChanged.
+		// Clamped to 0..max; a change raises onValueChanged.
 		void Set(float input) {
-			float v = Mathf.Clamp(input, min, max);
-			if (whole) v = Mathf.Round(v);
+			float v = Mathf.Clamp(input, 0f, max);
 			if (v == current) return;
 			current = v;
 			onValueChanged.Invoke(v);

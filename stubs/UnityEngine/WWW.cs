@@ -2,7 +2,6 @@
 // path and query (as if the game's hosts resolved there); GAME_SERVER unset means no network.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -64,26 +63,12 @@ namespace UnityEngine {
 			}
 			return sb.ToString();
 		}
-
-		public static string UnEscapeURL(string s) {
-			byte[] b = Encoding.UTF8.GetBytes(s);
-			var o = new MemoryStream();
-			for (int i = 0; i < b.Length; i++) {
-				if (b[i] == '+') o.WriteByte((byte)' ');
-				else if (b[i] == '%' && i + 2 < b.Length && Uri.IsHexDigit((char)b[i + 1]) && Uri.IsHexDigit((char)b[i + 2])) {
-					o.WriteByte(Convert.ToByte(Encoding.ASCII.GetString(b, i + 1, 2), 16));
-					i += 2;
-				} else o.WriteByte(b[i]);
-			}
-			return Encoding.UTF8.GetString(o.ToArray());
-		}
 	}
 
 	public class WWWForm {
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		// url-encoded body; a value that is already escaped is escaped again, as in the engine.
 		public byte[] data {
