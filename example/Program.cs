@@ -18,6 +18,8 @@ public static class Program {
 			string output = Commands.Run(line);
 			if (output.Length > 0) Console.Write(output);
 		}
+		// The engine writes the prefs as the application ends.
+		PlayerPrefs.Save();
 	}
 }
 

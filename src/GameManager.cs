@@ -1182,6 +1182,8 @@ public class GameManager : Singleton<GameManager> {
 	public static void GhostSent(bool ok) {
 		if (ok) {
 			UpdateHighScore();
+			// The race ends with its upload; from here on the session is single play.
+			isMultiplayer = false;
 			Log("Ghost sent successfully.");
 		}
 		else {

@@ -105,6 +105,8 @@ public class GhostManager : Singleton<GhostManager> {
 
     public static void StopRecording(bool finished = true)
     {
+        // A run already stopped keeps the way it ended, while it waits to be stored.
+        if (!doRecord) { return; }
         doRecord = false;
         // Read only after the loop exits, so StopRecording must run before Recording copies it
         // into the ghost.

@@ -155,9 +155,43 @@ public class ServerTests : Play, IDisposable {
 		Quit();
 		string replay = new HttpClient().GetStringAsync(server.BaseUrl + "/replay?uuid=player-1&seed=20250314").Result;
 		Assert.Contains("\"level\":1,", replay);
+		Assert.Contains("\"levelComplete\":false", replay);
 		// A death, then Quit on the death panel: the upload's answer reaches the Menu.
 		Run("click Weekly", "wait 4", "touch both 1.5", "touch left 2", "touch both 4", "wait 2.5", "click LossQuit", "wait 1");
 		Assert.Contains("You set a new weekly high score!", Commands.Show());
+	}
+
+	[Fact]
+	public void QuittingRightAfterTheLevelIsCompleteUploadsItAsCompleted() {
+		Boot();
+		Run("click Daily", "wait 4", "touch both 0.5");
+		SetDown(Object.FindObjectsOfType<LandingPad>().First(p => !p.landedOn));
+		while (GhostManager.doRecord) Run("wait 0.05");
+		Assert.True(GhostManager.IsRecording); // the run is not stored yet
+		Run("click Pause", "click PauseQuit", "wait 2");
+		Assert.Contains("\"levelComplete\":true", new HttpClient().GetStringAsync(server.BaseUrl + "/replay?uuid=player-1&seed=20250314").Result);
+	}
+
+	[Fact]
+	public void AHighScoreTheUploadSetsInTheMenuIsSavedWhenTheGameEnds() {
+		TextReader input = Console.In;
+		Console.SetIn(new StringReader("wait 6\nclick Weekly\nwait 5\nclick Pause\nwait 0.5\nclick PauseQuit\nwait 3\n"));
+		Program.Main();
+		Console.SetIn(input);
+		string saved = File.ReadAllText(prefs);
+		Assert.Contains("\"WeeklyScore\": 1,", saved);
+		Assert.Contains("\"WeeklySeed\": 202511", saved);
+	}
+
+	[Fact]
+	public void ALifeBoughtInTheMenuAfterARaceIsSaved() {
+		PlayerPrefs.SetInt("Credits", 50000);
+		Boot();
+		Run("click Daily", "wait 3");
+		Quit();
+		Run("click Store", "click BuyLife");
+		Assert.Equal(40000, GameManager.Credits);
+		Assert.Equal(GameManager.Lives, PlayerPrefs.GetInt("Lives"));
 	}
 
 	[Fact]
