@@ -9,12 +9,13 @@ public class ConditionalContent : MonoBehaviour {
 	private bool isSatisfied;
 
 	void Start() {
-		SetSatisfied(isSatisfied);
+		// Flipped first, so that SetSatisfied applies the serialized state to the content.
+		isSatisfied = !isSatisfied;
+		SetSatisfied(!isSatisfied);
 	}
 
 	public void SetSatisfied(bool isGood = true) {
-		// No change when the state already matches, so Start only applies content when the
-		// serialized value was changed beforehand.
+		// No change when the state already matches.
 		if(isGood == isSatisfied || satisfiedContent == null || unsatisfiedContent == null) return;
 		isSatisfied = isGood;
 		for(int i = 0; i < satisfiedContent.Length; i++){

@@ -12,13 +12,13 @@ public class F3DNebula : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Drifts toward negative z at 1000 units per second; below posRange.y it wraps to
-        // posRange.x with a new rotation and scale.
+        // Drifts toward negative z at 1000 units per second; below posRange.x it wraps to
+        // posRange.y with a new rotation and scale.
         transform.position -= Vector3.forward * Time.deltaTime * 1000f;
-        if(transform.position.z < posRange.y)
+        if(transform.position.z < posRange.x)
         {
             Vector3 pos = transform.position;
-            pos.z = posRange.x;
+            pos.z = posRange.y;
             transform.position = pos;
             transform.rotation = Random.rotation;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System.Collections.Generic;
 
 public class GameCanvas : MonoBehaviour {
 	public Transform cam;
@@ -30,6 +31,7 @@ public class GameCanvas : MonoBehaviour {
 	public float infoTextTime = 10f;
 	public float warningTextTime = 3f;
 	private float basePopupTime = 1f;
+	private Dictionary<GameObject, float> flashEnds = new Dictionary<GameObject, float>();
 
 	void Start() {
 		if(cam == null){
@@ -84,8 +86,10 @@ public class GameCanvas : MonoBehaviour {
 
 	IEnumerator FlashRoutine(GameObject go, float flashTime = 3f){
 		go.SetActive(true);
+		// Shown again before this flash ends, the text stays up for the later flash's time.
+		float end = flashEnds[go] = Time.time + flashTime;
 		yield return new WaitForSeconds(flashTime);
-		go.SetActive(false);
+		if(flashEnds[go] == end) go.SetActive(false);
 		yield return null;
 	}
 
@@ -139,7 +143,8 @@ public class GameCanvas : MonoBehaviour {
 			coinPopup.color = c;
 			yield return new WaitForEndOfFrame();
 		}
-		yield return new WaitForSeconds(popupTime);
+		// Counted down, so that awards arriving during the hold extend it.
+		while(popupTime > 0f){ popupTime -= Time.deltaTime; yield return null; }
 		// Cleared before the fade-out, so an award during fade-out starts a fresh popup.
 		showingPopup = false;
 		while(c.a > 0f){

@@ -415,7 +415,7 @@ public class GameManager : Singleton<GameManager> {
 		}
 
 		if (amt > 0) {
-			AudioManager.PlayClip(Singleton<GameManager>.Instance.spendCoins, false);
+			AudioManager.PlayClip(Singleton<GameManager>.Instance.getCoins, false);
 			// CreditsEarned is a lifetime total, and the achievement percentages come from it. For
 			// example, 15000 earned gives 100% on the first, 50% on the second and 15% on the
 			// third.
@@ -431,7 +431,7 @@ public class GameManager : Singleton<GameManager> {
 
 		}
 		else {
-			AudioManager.PlayClip(Singleton<GameManager>.Instance.getCoins, false);
+			AudioManager.PlayClip(Singleton<GameManager>.Instance.spendCoins, false);
 		}
 
 
@@ -643,9 +643,9 @@ public class GameManager : Singleton<GameManager> {
 		}
 		else if (day == 2 || day == 5) {
 			if (!GiveRewardShip()) {
-				// The fallback scales with the raw day count d, not d % 7.
-				AwardCredit(dailyCreditReward * d);
-				RewardUI.SetReward(RewardType.Currency, string.Empty, dailyCreditReward * d);
+				// The fallback scales with the day of the cycle, d % 7.
+				AwardCredit(dailyCreditReward * day);
+				RewardUI.SetReward(RewardType.Currency, string.Empty, dailyCreditReward * day);
 			}
 		}
 	}

@@ -186,7 +186,7 @@ public class GhostManager : Singleton<GhostManager> {
         		GhostReceived(true);
         	}
 	    }
-	    catch (IOException exc)
+	    catch (Exception exc)
         {
 	        Debug.Log("Error: " + exc.Message);
 	        GhostReceived(false);
@@ -289,6 +289,7 @@ public class GhostManager : Singleton<GhostManager> {
     public static void CreateGhostShip(int shipIndex)
     {
         Ship s = GameManager.RequestShip(shipIndex);
+        if (s == null) { return; }
         SetGhostShip(s.transform, s);
     }
 

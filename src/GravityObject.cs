@@ -51,6 +51,6 @@ public class GravityObject : MonoBehaviour {
     {
         Vector2 g = tr.position.Get2D() - pos;
         // Used by PredictionLine to sample the pull at any point.
-        return g.normalized * Mathf.MoveTowards(gravity, 0f, Mathf.Clamp01(g.magnitude / wellSize));
+        return g.normalized * Mathf.MoveTowards(gravity, 0f, Mathf.Clamp01(g.magnitude / wellSize) * gravity);
     }
 }

@@ -75,6 +75,7 @@ public class LandingPad : MonoBehaviour {
  	// resets is hasBeenUsed
  	public void Reset()
  	{
+ 		AudioManager.StopClip(refuelAudio);
  		refueling = false;
  		hasBeenUsed = false;
  		fuelRemaining = fuelAvailable;

@@ -14,6 +14,7 @@ public class Nebula : MonoBehaviour
         // Needs a GravityObject here; child spread is half its well size.
         radius = go.wellSize * 0.5f;
         SetScale();
+        PositionKids();
 	}
 
     void SetScale()

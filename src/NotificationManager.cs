@@ -52,6 +52,8 @@ public class NotificationManager : Singleton<NotificationManager>
             yield return null;
         }
         GameObject notification = Instantiate(NotificationManager.Instance.notificationPrefab);
+        // Active from the start, so a message sent while this one slides in waits for it to go.
+        NotificationManager.Instance.activeNotification = notification;
         notification.transform.SetParent(NotificationManager.Instance.notificationCanvas.transform, false);
         notification.GetComponent<Notification>().titleField.text = title;
         notification.GetComponent<Notification>().contentField.text = content;
@@ -71,10 +73,10 @@ public class NotificationManager : Singleton<NotificationManager>
             yield return null;
         }
         notificationTransform.position = endPosition;
-        // The message counts as active only once it has finished sliding in.
-        NotificationManager.Instance.activeNotification = notification;
         yield return new WaitForSeconds(time);
-        NotificationManager.Instance.StartCoroutine(ClearNotifications());
+        // A newer message that has already replaced this one keeps its own time.
+        if (NotificationManager.Instance.activeNotification == notification)
+            NotificationManager.Instance.StartCoroutine(ClearNotifications());
         yield return null;
     }
 }

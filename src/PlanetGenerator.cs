@@ -83,7 +83,12 @@ public class PlanetGenerator : Singleton<PlanetGenerator>
         // A type whose prefab array is empty or null yields null, and the caller gets null back
         // rather than a planet.
         if (planet != null)
+        {
             planet.position = pos;
+            Planet p = planet.GetComponent<Planet>();
+            if (p != null)
+                p.planetType = type;
+        }
 
         return planet;
     }

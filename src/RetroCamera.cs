@@ -145,9 +145,8 @@ public class RetroCamera : MonoBehaviour
 
         if (cam.orthographic)
         {
-            // The offset is added after the lerp, so each frame starts from the offset position;
-            // the followed point drifts by the offset rather than settling on the target.
-            transform.position = Vector3.Lerp(transform.position, target.position, camMoveSpeed * delta) + offset;
+            // Settles on the target shifted by the offset.
+            transform.position = Vector3.Lerp(transform.position, target.position + offset, camMoveSpeed * delta);
             cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, zoom, zoomSpeed * delta);
             if ((cam.orthographicSize >= imageAssistDistance)) shipIndicator.SetActive(true);
             else shipIndicator.SetActive(false);
@@ -155,7 +154,7 @@ public class RetroCamera : MonoBehaviour
         }
         else if (useDynamicFov)
         {
-            transform.position = Vector3.Lerp(transform.position, target.position, camMoveSpeed * delta) + offset;
+            transform.position = Vector3.Lerp(transform.position, target.position + offset, camMoveSpeed * delta);
             cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, zoom, zoomSpeed * delta);
             if (cam.fieldOfView >= imageAssistDistance) shipIndicator.SetActive(true);
             else shipIndicator.SetActive(false);
@@ -178,7 +177,7 @@ public class RetroCamera : MonoBehaviour
             transform.position = new Vector3(newPos.x, newPos.y, Mathf.Lerp(transform.position.z, offset.z - zoom, zoomSpeed * delta));
             if (usePlanetAlignment)
             {
-                transform.rotation = Quaternion.LookRotation(Vector3.forward, Vector3.Lerp(transform.rotation.eulerAngles, (target.position - GameManager.NearestPlanet().position).normalized, rotateSpeed * delta));
+                transform.rotation = Quaternion.LookRotation(Vector3.forward, Vector3.Lerp(transform.up, (target.position - GameManager.NearestPlanet().position).normalized, rotateSpeed * delta));
             }
             // The marker is shown once the camera zoom exceeds the near end of the range by
             // positionalImageAssistDistance, 150 units with the defaults.
@@ -193,9 +192,9 @@ public class RetroCamera : MonoBehaviour
 		if(target == null)
 		{
 			target = GameManager.Player;
-            if(target != null)
-                targetRigid = target.GetComponent<Rigidbody2D>();
 		}
+		if(target != null)
+			targetRigid = target.GetComponent<Rigidbody2D>();
 	}
 
 	public enum CameraUpdate

@@ -128,10 +128,13 @@ public class Ship : MonoBehaviour {
 		gameCanvas.SetGravity(currentGravity);
 		gameCanvas.SetFuel(currentFuel);
 
+		// Out of control, the input is dropped and the effects follow it (flame and thrust sound off).
 		if(CanControl){
 			UpdateControls();		
-			UpdateEffects();
+		} else {
+			ClearControls();
 		}
+		UpdateEffects();
 	}
 	#endregion
 	
@@ -201,7 +204,7 @@ public class Ship : MonoBehaviour {
 			currentFlameScale = Mathf.Clamp01(0.75f + Mathf.Abs(Mathf.Sin(currentFlameScale * flameScaleRate * Time.time)));
 			engineFlame.localScale = new Vector3(currentFlameScale, currentFlameScale, 1f);
 		} else {
-			if(engineFlame.gameObject.activeSelf){
+			if(engineFlame != null && engineFlame.gameObject.activeSelf){
 				engineFlame.gameObject.SetActive(false);
 				AudioManager.StopClip(thrustAudio);	
 			}

@@ -77,8 +77,10 @@ public class UFO : MonoBehaviour {
             // Delays the first shot by initialFireDelay. With 5 - 2.5 = 2.5, it fires after 2.5 s,
             // then every 5 s.
             lastFired = fireRate - initialFireDelay;
-            if (deactivating)
+            if (deactivating) {
                 StopCoroutine ("DelayedDeactivate");
+                deactivating = false;
+            }
         } else {
             // The deactivating flag keeps a second deactivation coroutine from starting. Becoming
             // visible again cancels a pending one.

@@ -157,6 +157,27 @@ public class FlightTests : Play {
 	}
 
 	[Fact]
+	public void UfoOutOfViewStopsChasingAfterItsDelayThoughItWasSeenAgainMeanwhile() {
+		Continue(4);
+		UFO ufo = Find<UFO>();
+		Rigidbody2D body = ufo.GetComponent<Rigidbody2D>();
+		ufo.initialFireDelay = 100f; // holds its fire
+		ufo.deactivateDelay = 1f;
+		Vector3 near = Ship.position + Ship.up * 8f, far = Ship.position + Ship.up * 150f;
+		ufo.transform.position = near;
+		Run("wait 0.2");
+		ufo.transform.position = far;
+		Run("wait 0.5");
+		ufo.transform.position = near;
+		Run("wait 0.2");
+		ufo.transform.position = far;
+		Run("wait 1.5");
+		float speed = body.velocity.magnitude;
+		Run("wait 1");
+		Assert.True(body.velocity.magnitude < speed, body.velocity.magnitude + " after " + speed);
+	}
+
+	[Fact]
 	public void UfoDiesOnImpactAndASlowBumpSparesTheShip() {
 		Continue(4);
 		UFO ufo = Find<UFO>();
@@ -172,7 +193,10 @@ public class FlightTests : Play {
 	public void IonCloudTakesControlInsideAndGivesItBackOutside() {
 		Continue(6);
 		LandingPad home = Ship.parent.GetComponent<LandingPad>();
-		Move(Find<Nebula>().transform.position + Vector3.right * 20f);
+		Nebula cloud = Find<Nebula>();
+		// The cloud's puffs are spread around it, within half its well.
+		Assert.All(cloud.nebulaParent.Cast<Transform>(), puff => Assert.InRange((puff.position - cloud.transform.position).magnitude, 0.01f, 25f));
+		Move(cloud.transform.position + Vector3.right * 20f);
 		Run("wait 0.5");
 		Assert.False(PlayerShip.CanControl);
 		Assert.Equal("ION CLOUD DETECTED", Find<Text>("Warning").text);

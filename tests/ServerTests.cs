@@ -149,6 +149,21 @@ public class ServerTests : Play, IDisposable {
 	}
 
 	[Fact]
+	public void AMalformedRivalGhostIsPassedOverAndTheRaceGoesOn() {
+		Boot();
+		Run("click Daily", "wait 4", "touch both 1");
+		Quit();
+
+		Launch second = new Launch();
+		Online("player-2", Tamper(a => a.Replace("\"savedGhost\":[", "\"savedGhost\":[7,")));
+		Boot();
+		Run("click Daily", "wait 4");
+		Assert.Null(GhostManager.Ship);
+		Assert.True(GameManager.Running);
+		second.Dispose(); // no error
+	}
+
+	[Fact]
 	public void QuittingARaceUploadsTheRunSoFarAndTheMenuTellsOfTheNewHighScore() {
 		Boot();
 		Run("click Daily", "wait 4", "touch both 1");
@@ -210,8 +225,9 @@ public class ServerTests : Play, IDisposable {
 		Assert.Equal(20250315, PlayerPrefs.GetInt("DailySeed"));
 	}
 
-	// A man in the middle: forwards every request to the server with its signatures altered.
-	string Tamper() {
+	// A man in the middle: forwards every request to the server with its signatures altered, and each answer
+	// through answer when given.
+	string Tamper(Func<string, string> answer = null) {
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
 		string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
@@ -228,7 +244,8 @@ public class ServerTests : Play, IDisposable {
 				if (body.Length > 0) req.Content = new StringContent(body, Encoding.ASCII, "application/x-www-form-urlencoded");
 				HttpResponseMessage res = await http.SendAsync(req);
 				c.Response.StatusCode = (int)res.StatusCode;
-				c.Response.Close(await res.Content.ReadAsByteArrayAsync(), false);
+				string text = await res.Content.ReadAsStringAsync();
+				c.Response.Close(Encoding.UTF8.GetBytes(answer == null ? text : answer(text)), false);
 			}
 		});
 		return url;

@@ -25,6 +25,12 @@ public class StartTests : Play {
 	[Fact]
 	public void MenuOffersQuitOnEscapeAndControlSetupWithAController() {
 		Boot();
+		Transform nebula = Find<F3DNebula>().transform;
+		float z = nebula.position.z;
+		Vector3 scale = nebula.localScale;
+		Run("wait 0.5");
+		Assert.InRange(z - nebula.position.z, 450f, 550f); // the nebula drifts by, as large as it was
+		Assert.Equal(scale, nebula.localScale);
 		Assert.False(Find<Button>("QuitYes"));
 		Run("key Escape 0.1");
 		Assert.True(Find<Button>("QuitYes"));
@@ -117,8 +123,19 @@ public class StartTests : Play {
 		Run("wait 0.9");
 		Assert.False(first);
 		Assert.Equal("Second", Find<Notification>().titleField.text);
-		Run("wait 3");
+		Run("wait 1.5"); // the first one's time is up, not the second's
+		Assert.Equal("Second", Find<Notification>().titleField.text);
+		Run("wait 1.5");
 		Assert.Null(Find<Notification>());
+
+		NotificationManager.Message("Third", "three", 2f);
+		Run("wait 0.2");
+		NotificationManager.Message("Fourth", "four", 2f); // while the third slides in
+		Run("wait 0.2");
+		Assert.Single(Object.FindObjectsOfType<Notification>());
+		Run("wait 1");
+		Assert.Equal("Fourth", Find<Notification>().titleField.text);
+		Assert.Single(Object.FindObjectsOfType<Notification>());
 	}
 
 	[Theory]
@@ -132,7 +149,11 @@ public class StartTests : Play {
 		PlayerPrefs.SetInt("Lives", 3);
 		Boot();
 		Run("click Continue", "wait 6");
-		Assert.Equal(planets, Object.FindObjectsOfType<Planet>().Length);
+		Planet[] all = Object.FindObjectsOfType<Planet>();
+		Assert.Equal(planets, all.Length);
+		// Each planet knows the type it was made as, and no type comes twice.
+		Assert.All(all, p => Assert.StartsWith(p.planetType + "Planet", p.name));
+		Assert.Equal(planets, all.Select(p => p.planetType).Distinct().Count());
 		Assert.Contains("Difficulty: " + difficulty, Commands.Show());
 		Assert.Single(Object.FindObjectsOfType<PlanetIndicator>().Where(a => a.gameObject.activeInHierarchy));
 	}
