@@ -286,7 +286,7 @@ public class GameManager : Singleton<GameManager> {
 	/// 01:02:05.500.
 	/// </summary>
 	public static string FormatTime(string sep = ":") {
-		float time = Singleton<GameManager>.Instance.roundTimeElapsed;
+		float time = Instance.roundTimeElapsed;
 
 		int hours = Mathf.FloorToInt(time / 3600.0f);
 		time -= hours * 3600.0f;
@@ -331,7 +331,7 @@ public class GameManager : Singleton<GameManager> {
 			return;
 		}
 
-		Singleton<GameManager>.Instance.StartCoroutine(LandingRoutine(lp));
+		Instance.StartCoroutine(LandingRoutine(lp));
 	}
 
 	/// <summary>
@@ -402,10 +402,10 @@ public class GameManager : Singleton<GameManager> {
 			spaceBucks += amt;
 		}
 
-		if (Singleton<GameManager>.Instance.gameCanvas != null) {
-			Singleton<GameManager>.Instance.gameCanvas.SetCredits(spaceBucks);
+		if (Instance.gameCanvas != null) {
+			Instance.gameCanvas.SetCredits(spaceBucks);
 			if (amt > 0) {
-				Singleton<GameManager>.Instance.gameCanvas.AwardPopup(amt);
+				Instance.gameCanvas.AwardPopup(amt);
 			}
 		}
 
@@ -415,7 +415,7 @@ public class GameManager : Singleton<GameManager> {
 		}
 
 		if (amt > 0) {
-			AudioManager.PlayClip(Singleton<GameManager>.Instance.getCoins, false);
+			AudioManager.PlayClip(Instance.getCoins, false);
 			// CreditsEarned is a lifetime total, and the achievement percentages come from it. For
 			// example, 15000 earned gives 100% on the first, 50% on the second and 15% on the
 			// third.
@@ -431,7 +431,7 @@ public class GameManager : Singleton<GameManager> {
 
 		}
 		else {
-			AudioManager.PlayClip(Singleton<GameManager>.Instance.spendCoins, false);
+			AudioManager.PlayClip(Instance.spendCoins, false);
 		}
 
 
@@ -472,7 +472,7 @@ public class GameManager : Singleton<GameManager> {
 		Vector2 torqueRange = new Vector2(100.0f, 200.0f);
 		Vector2 fuelRange = new Vector2(4.0f, 5.5f);
 
-		Ship s = (Ship)Singleton<GameManager>.Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
 
 		sc.name = s.name;
 		sc.desc = s.description;
@@ -498,8 +498,8 @@ public class GameManager : Singleton<GameManager> {
 		string shipsListStr = PlayerPrefs.GetString("ShipsOwned");
 		string[] shipsList = shipsListStr.Split(',');
 
-		if (shipsList.Length < Singleton<GameManager>.Instance.shipPrefabs.Length) {
-			string[] newShipsList = new string[Singleton<GameManager>.Instance.shipPrefabs.Length];
+		if (shipsList.Length < Instance.shipPrefabs.Length) {
+			string[] newShipsList = new string[Instance.shipPrefabs.Length];
 			newShipsList[0] = "1";
 			for (int i = 1; i < shipsList.Length; ++i) {
 				newShipsList[i] = shipsList[i];
@@ -520,7 +520,7 @@ public class GameManager : Singleton<GameManager> {
 		int ships = 0;
 		for (int i = 0; i < shipsList.Length; ++i) {
 			if (int.Parse(shipsList[i]) != 0) {
-				Ship s = (Ship)Singleton<GameManager>.Instance.shipPrefabs[i].GetComponent(typeof(Ship));
+				Ship s = (Ship)Instance.shipPrefabs[i].GetComponent(typeof(Ship));
 				if (s != null && !s.rewardOnly) {
 					ships++;
 				}
@@ -532,7 +532,7 @@ public class GameManager : Singleton<GameManager> {
 
 
 	public static bool PurchaseShip(int ndx) {
-		Ship s = (Ship)Singleton<GameManager>.Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
 		if (s != null && SpendCredit(s.cost)) {
 			UpdateShipList();
 
@@ -564,7 +564,7 @@ public class GameManager : Singleton<GameManager> {
 			return false;
 
 
-		Ship s = (Ship)Singleton<GameManager>.Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
 		if (s != null) {
 			UpdateShipList();
 
@@ -652,7 +652,7 @@ public class GameManager : Singleton<GameManager> {
 
 	static bool GiveRewardShip() {
 		int shipNdx = -1;
-		for (int i = 0; i < Singleton<GameManager>.Instance.shipPrefabs.Length; ++i) {
+		for (int i = 0; i < Instance.shipPrefabs.Length; ++i) {
 			ShipContent sc = GetShipContent(i);
 			if (!sc.owned && sc.rewardOnly) {
 				shipNdx = i;
@@ -697,7 +697,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	static void StartNewLevel(LandingPad lp = null) {
 		levelReady = false;
-		Singleton<GameManager>.Instance.StartCoroutine(StartingNewLevel(lp));
+		Instance.StartCoroutine(StartingNewLevel(lp));
 	}
 
 	static IEnumerator StartingNewLevel(LandingPad lp) {
@@ -723,14 +723,14 @@ public class GameManager : Singleton<GameManager> {
 		}
 
 		ClearPlanets(lp);
-		Singleton<GameManager>.Instance.levelNum++;
-		Singleton<GameManager>.Instance.BeginLevel(p, false);
+		Instance.levelNum++;
+		Instance.BeginLevel(p, false);
 	}
 
 	static void LevelComplete() {
-		int lvl = Singleton<GameManager>.Instance.levelNum;
+		int lvl = Instance.levelNum;
 
-		Singleton<GameManager>.Instance.MaybeShowAd();
+		Instance.MaybeShowAd();
 
 		UpdateHighScore();
 
@@ -772,19 +772,19 @@ public class GameManager : Singleton<GameManager> {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_LEVEL_15", 100.0f);
 		}
 
-		if (lvl == Singleton<GameManager>.Instance.asteroidLevel) {
+		if (lvl == Instance.asteroidLevel) {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_ASTEROID", 100.0f);
 		}
-		else if (lvl == Singleton<GameManager>.Instance.enemyLevel) {
+		else if (lvl == Instance.enemyLevel) {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_ENEMY", 100.0f);
 		}
-		else if (lvl == Singleton<GameManager>.Instance.ionCloudLevel) {
+		else if (lvl == Instance.ionCloudLevel) {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_ION_CLOUD", 100.0f);
 		}
-		else if (lvl == Singleton<GameManager>.Instance.blackholeLevel) {
+		else if (lvl == Instance.blackholeLevel) {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_BLACKHOLE", 100.0f);
 		}
-		else if (lvl == Singleton<GameManager>.Instance.meteorShowerLevel) {
+		else if (lvl == Instance.meteorShowerLevel) {
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_METEOR_SHOWER", 100.0f);
 		}
 		
@@ -799,7 +799,7 @@ public class GameManager : Singleton<GameManager> {
 			bool isHighScore = true;
 			if (!isMultiplayer) {
 				if (!PlayerPrefs.HasKey("HighScore") || PlayerPrefs.GetInt("HighScore") < Level) {
-					PlayerPrefs.SetInt("HighScore", Singleton<GameManager>.Instance.levelNum);
+					PlayerPrefs.SetInt("HighScore", Instance.levelNum);
 					NotificationManager.Message("Woohoo!", "You set a new solo high score!", 5.0f, 150, 75);
 				}
 				else {
@@ -811,7 +811,7 @@ public class GameManager : Singleton<GameManager> {
 					if (!PlayerPrefs.HasKey("DailyScore") || PlayerPrefs.GetInt("DailyScore") < Level ||
 						!PlayerPrefs.HasKey("DailySeed") || PlayerPrefs.GetInt("DailySeed") != seed
 					) {
-						PlayerPrefs.SetInt("DailyScore", Singleton<GameManager>.Instance.levelNum);
+						PlayerPrefs.SetInt("DailyScore", Instance.levelNum);
 						PlayerPrefs.SetInt("DailySeed", seed);
 						NotificationManager.Message("Woohoo!", "You set a new daily high score!", 5.0f, 150, 75);
 					}
@@ -823,7 +823,7 @@ public class GameManager : Singleton<GameManager> {
 					if (!PlayerPrefs.HasKey("WeeklyScore") || PlayerPrefs.GetInt("WeeklyScore") < Level ||
 						!PlayerPrefs.HasKey("WeeklySeed") || PlayerPrefs.GetInt("WeeklySeed") != seed
 					) {
-						PlayerPrefs.SetInt("WeeklyScore", Singleton<GameManager>.Instance.levelNum);
+						PlayerPrefs.SetInt("WeeklyScore", Instance.levelNum);
 						PlayerPrefs.SetInt("WeeklySeed", seed);
 						NotificationManager.Message("Woohoo!", "You set a new weekly high score!", 5.0f, 150, 75);
 					}
@@ -835,7 +835,7 @@ public class GameManager : Singleton<GameManager> {
 					if (!PlayerPrefs.HasKey("MonthlyScore") || PlayerPrefs.GetInt("MonthlyScore") < Level ||
 						!PlayerPrefs.HasKey("MonthlySeed") || PlayerPrefs.GetInt("MonthlySeed") != seed
 					) {
-						PlayerPrefs.SetInt("MonthlyScore", Singleton<GameManager>.Instance.levelNum);
+						PlayerPrefs.SetInt("MonthlyScore", Instance.levelNum);
 						PlayerPrefs.SetInt("MonthlySeed", seed);
 						NotificationManager.Message("Woohoo!", "You set a new monthly high score!", 5.0f, 150, 75);
 					}
@@ -852,7 +852,7 @@ public class GameManager : Singleton<GameManager> {
 			if (isHighScore) {
 				string name = SocialManager.getUsername();
 
-				Singleton<GameManager>.Instance.StartCoroutine(Leaderboard.postScore(name, Singleton<GameManager>.Instance.levelNum));
+				Instance.StartCoroutine(Leaderboard.postScore(name, Instance.levelNum));
 				LeaderboardManager.ForceRequest();
 			}
 		}
@@ -910,12 +910,12 @@ public class GameManager : Singleton<GameManager> {
 
 	static void CreateShip()
 	{
-		currentShip = (GameObject)Instantiate(Singleton<GameManager>.Instance.shipPrefabs[shipIndex]);
+		currentShip = (GameObject)Instantiate(Instance.shipPrefabs[shipIndex]);
 	}
 
 	public static Ship RequestShip(int index)
 	{
-		GameObject go = (GameObject)Instantiate(Singleton<GameManager>.Instance.shipPrefabs[index]);
+		GameObject go = (GameObject)Instantiate(Instance.shipPrefabs[index]);
 		Ship s = go.GetComponent<Ship>();
 		return s;
 	}
@@ -923,9 +923,9 @@ public class GameManager : Singleton<GameManager> {
 
 
 	public static void UpdateLives() {
-		if (Singleton<GameManager>.Instance.gameCanvas != null)
+		if (Instance.gameCanvas != null)
 		{
-			Singleton<GameManager>.Instance.gameCanvas.SetLives(livesRemaining);
+			Instance.gameCanvas.SetLives(livesRemaining);
 		}
 		LossManager.SetLives(livesRemaining);
 
@@ -955,7 +955,7 @@ public class GameManager : Singleton<GameManager> {
 		// A death in the first second, or while the round is not running, is treated as a physics
 		// accident. No life is lost and the level restarts.
 		if (TimeElapsed <= 1.0f || !Running) {
-			Singleton<GameManager>.Instance.StartCoroutine(AccidentalDeath());
+			Instance.StartCoroutine(AccidentalDeath());
 			Log("Physics are hard and sometimes we make mistakes. Have a free life on us!");
 			// Restart is also called again by AccidentalDeath. The isRestarting guard makes the
 			// second call do nothing while the first is still running.
@@ -975,7 +975,7 @@ public class GameManager : Singleton<GameManager> {
 			PlayerPrefs.Save();
 			Pause();
 			if (showLoss) {
-				Singleton<GameManager>.Instance.StartCoroutine(ShowDeathScreen());
+				Instance.StartCoroutine(ShowDeathScreen());
 			}
 
 			// log to analytics
@@ -1023,7 +1023,7 @@ public class GameManager : Singleton<GameManager> {
 
 		isRestarting = true;
 
-		Singleton<GameManager>.Instance.StartCoroutine(Restarting());
+		Instance.StartCoroutine(Restarting());
 	}
 
 
@@ -1037,7 +1037,7 @@ public class GameManager : Singleton<GameManager> {
 		PlanetIndicators.Clear();
 		// The restart rebuilds on the same origin with isReset true, which keeps the planets and
 		// only resets their pads.
-		Singleton<GameManager>.Instance.BeginLevel(origin, true);
+		Instance.BeginLevel(origin, true);
 		isRestarting = false;
 	}
 
@@ -1224,7 +1224,7 @@ public class GameManager : Singleton<GameManager> {
 	IEnumerator LevelCreation(Planet planet, bool isReset) {
 		levelReady = false;
 		yield return new WaitForSeconds(1.0f);
-		GameManager.origin = planet;
+		origin = planet;
 		int planets = 2;
 
 		Vector2 planetRadius = Vector2.zero;
@@ -1633,21 +1633,21 @@ public class GameManager : Singleton<GameManager> {
 
 
 	public static void SetWarning(string txt) {
-		if (Singleton<GameManager>.Instance.gameCanvas == null)
+		if (Instance.gameCanvas == null)
 			return;
 
-		Singleton<GameManager>.Instance.gameCanvas.SetWarningText(txt);
+		Instance.gameCanvas.SetWarningText(txt);
 	}
 
 	public static bool Paused
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.isPaused;
+			return Instance.isPaused;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.isPaused = value;
+			Instance.isPaused = value;
 		}
 	}
 
@@ -1655,11 +1655,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.gameRunning;
+			return Instance.gameRunning;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.gameRunning = value;
+			Instance.gameRunning = value;
 		}
 	}
 
@@ -1675,7 +1675,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.levelNum;
+			return Instance.levelNum;
 		}
 	}
 
@@ -1683,11 +1683,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.levelName;
+			return Instance.levelName;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.levelName = value;
+			Instance.levelName = value;
 		}
 	}
 
@@ -1714,11 +1714,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.controllerPluggedIn;
+			return Instance.controllerPluggedIn;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.controllerPluggedIn = value;
+			Instance.controllerPluggedIn = value;
 		}
 	}
 
@@ -1726,11 +1726,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.roundTimeElapsed;
+			return Instance.roundTimeElapsed;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.roundTimeElapsed = value;
+			Instance.roundTimeElapsed = value;
 		}
 	}
 
@@ -1740,11 +1740,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.player;
+			return Instance.player;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.player = value;
+			Instance.player = value;
 		}
 	}
 
@@ -1752,11 +1752,11 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.playerShip;
+			return Instance.playerShip;
 		}
 		set
 		{
-			Singleton<GameManager>.Instance.playerShip = value;
+			Instance.playerShip = value;
 		}
 	}
 
@@ -1792,7 +1792,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.currencyName;
+			return Instance.currencyName;
 		}
 	}
 
@@ -1800,7 +1800,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		get
 		{
-			return Singleton<GameManager>.Instance.currencyAbbreviation;
+			return Instance.currencyAbbreviation;
 		}
 	}
 

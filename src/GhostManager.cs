@@ -49,7 +49,7 @@ public class GhostManager : Singleton<GhostManager> {
 
 	public static void GetCompetitor(int highScore)
 	{
-		Singleton<GhostManager>.Instance.StartCoroutine(getCompetitor(highScore));
+		Instance.StartCoroutine(getCompetitor(highScore));
 	}
 
 	public static void RequestGhost(int level)
@@ -60,12 +60,12 @@ public class GhostManager : Singleton<GhostManager> {
 		if (storedGhost.savedGhost == null || storedGhost.savedGhost.Length == 0) {
             return;
         }
-        Singleton<GhostManager>.Instance.StartCoroutine(getGhost(level));
+        Instance.StartCoroutine(getGhost(level));
 	}
 
 	public static void SendGhost()
 	{
-		Singleton<GhostManager>.Instance.StartCoroutine (sendingGhost ());
+		Instance.StartCoroutine (sendingGhost ());
 	}
 
     public static void StartReplay()
@@ -92,7 +92,7 @@ public class GhostManager : Singleton<GhostManager> {
         }
 
         doPlayback = true;
-        Singleton<GhostManager>.Instance.StartCoroutine(Playback());
+        Instance.StartCoroutine(Playback());
     }
 
     public static void SaveReplay()
@@ -100,7 +100,7 @@ public class GhostManager : Singleton<GhostManager> {
         // doRecord ends the sampling loop; isRecording stays true until the finished run has been
         // stored.
         doRecord = isRecording = true;
-        Singleton<GhostManager>.Instance.StartCoroutine(Recording());
+        Instance.StartCoroutine(Recording());
     }
 
     public static void StopRecording(bool finished = true)
@@ -157,7 +157,7 @@ public class GhostManager : Singleton<GhostManager> {
 	// downloads the competitor's ghost
 	private static void RequestUserGhost(string other)
 	{
-		Singleton<GhostManager>.Instance.StartCoroutine(getUserGhost(other));
+		Instance.StartCoroutine(getUserGhost(other));
 	}
 
 	// called when the ghost is downloaded
@@ -298,7 +298,7 @@ public class GhostManager : Singleton<GhostManager> {
     {
         if (Ship != null)
         {
-            UnityEngine.Object.Destroy(Ship.gameObject);
+            Destroy(Ship.gameObject);
             ShipTransform = null;
             Ship = null;
         }

@@ -6,6 +6,6 @@ public class HitDetection3D : MonoBehaviour {
 	{
 		// Forwards impact speed to a Collision3D handler on this object or a parent; nothing fails
 		// if none exists.
-		base.SendMessageUpwards("Collision3D", col.relativeVelocity.magnitude, SendMessageOptions.DontRequireReceiver);
+		SendMessageUpwards("Collision3D", col.relativeVelocity.magnitude, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -20,38 +20,38 @@ public class RewardUI : Singleton<RewardUI>
 	/// </summary>
 	public static void SetReward(RewardType rewardType, string rewardString, int amt)
 	{
-		if (Singleton<RewardUI>.Instance.rewardImage != null && Singleton<RewardUI>.Instance.rewardText != null)
+		if (Instance.rewardImage != null && Instance.rewardText != null)
 		{
 			if (rewardType == RewardType.Life)
 			{
-				Singleton<RewardUI>.Instance.rewardText.text = "Extra Life x" + amt;
-				Singleton<RewardUI>.Instance.rewardImage.sprite = Singleton<RewardUI>.Instance.lifeImage;
+				Instance.rewardText.text = "Extra Life x" + amt;
+				Instance.rewardImage.sprite = Instance.lifeImage;
 			}
 			else if (rewardType == RewardType.Currency)
 			{
 				// "N0" adds group separators: 12500 shows as "12,500".
-				Singleton<RewardUI>.Instance.rewardText.text = GameManager.CurrencyName + " x" + amt.ToString("N0");
-				Singleton<RewardUI>.Instance.rewardImage.sprite = Singleton<RewardUI>.Instance.currencyImage;
+				Instance.rewardText.text = GameManager.CurrencyName + " x" + amt.ToString("N0");
+				Instance.rewardImage.sprite = Instance.currencyImage;
 			}
 			else if (rewardType == RewardType.Ship)
 			{
-				Singleton<RewardUI>.Instance.rewardText.text = rewardString;
-				Singleton<RewardUI>.Instance.rewardImage.sprite = GameManager.GetShipContent(amt).outline;
+				Instance.rewardText.text = rewardString;
+				Instance.rewardImage.sprite = GameManager.GetShipContent(amt).outline;
 			}
 		}
 		
 		// The canvas opens even when image or text is unassigned, so it can show stale contents.
-		if (Singleton<RewardUI>.Instance.rewardCanvas != null)
+		if (Instance.rewardCanvas != null)
 		{
-			Singleton<RewardUI>.Instance.rewardCanvas.SetActive(true);
+			Instance.rewardCanvas.SetActive(true);
 		}
 	}
 	
 	public void CloseRewardWindow()
 	{
-		if (Singleton<RewardUI>.Instance.rewardCanvas != null)
+		if (Instance.rewardCanvas != null)
 		{
-			Singleton<RewardUI>.Instance.rewardCanvas.SetActive(false);
+			Instance.rewardCanvas.SetActive(false);
 		}
 	}
 }
