@@ -73,7 +73,7 @@ public class AsteroidField : Singleton<AsteroidField> {
                 }
 
                 // Instantiate and add
-                asteroid = Instantiate(Instance.prefabs[Random.Range(0, Instance.prefabs.Length)], pos, rot) as GameObject;
+                asteroid = Instantiate(Instance.prefabs[Random.Range(0, Instance.prefabs.Length)], pos, rot);
                 asteroid.transform.SetParent(kids[i], true);
             }
 

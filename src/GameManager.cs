@@ -173,7 +173,7 @@ public class GameManager : Singleton<GameManager> {
 				PauseManager.Pause(!PauseManager.Paused);
 			else if (SceneManager.GetActiveScene().name == "Menu")
 			{
-				MainMenu mmenu = (MainMenu)FindObjectOfType(typeof(MainMenu));
+				MainMenu mmenu = FindObjectOfType<MainMenu>();
 				if (mmenu != null) {
 					mmenu.ShowQuitDialogue();
 				}
@@ -229,7 +229,7 @@ public class GameManager : Singleton<GameManager> {
 					SetSeed(PlayerPrefs.HasKey ("SingleSeed") ? PlayerPrefs.GetInt ("SingleSeed") : DateTime.Now.Millisecond);
 			}
 
-			gameCanvas = (GameCanvas)FindObjectOfType(typeof(GameCanvas));
+			gameCanvas = FindObjectOfType<GameCanvas>();
 			gameCanvas.SetCredits(spaceBucks);
 			gameCanvas.SetLivesIcon(playerShip.invisOutline);
 
@@ -250,7 +250,7 @@ public class GameManager : Singleton<GameManager> {
 			PlayerShip = currentShip.GetComponent<Ship>();
 		}
 		else {
-			Ship player = (Ship)GameObject.FindObjectOfType(typeof(Ship));
+			Ship player = GameObject.FindObjectOfType<Ship>();
 			if (player != null && player.transform != null) {
 				Player = player.transform;
 				PlayerShip = player;
@@ -409,7 +409,7 @@ public class GameManager : Singleton<GameManager> {
 			}
 		}
 
-		MainMenu mmenu = (MainMenu)FindObjectOfType(typeof(MainMenu));
+		MainMenu mmenu = FindObjectOfType<MainMenu>();
 		if (mmenu != null) {
 			mmenu.UpdateCredits();
 		}
@@ -472,7 +472,7 @@ public class GameManager : Singleton<GameManager> {
 		Vector2 torqueRange = new Vector2(100.0f, 200.0f);
 		Vector2 fuelRange = new Vector2(4.0f, 5.5f);
 
-		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = Instance.shipPrefabs[ndx].GetComponent<Ship>();
 
 		sc.name = s.name;
 		sc.desc = s.description;
@@ -520,7 +520,7 @@ public class GameManager : Singleton<GameManager> {
 		int ships = 0;
 		for (int i = 0; i < shipsList.Length; ++i) {
 			if (int.Parse(shipsList[i]) != 0) {
-				Ship s = (Ship)Instance.shipPrefabs[i].GetComponent(typeof(Ship));
+				Ship s = Instance.shipPrefabs[i].GetComponent<Ship>();
 				if (s != null && !s.rewardOnly) {
 					ships++;
 				}
@@ -532,7 +532,7 @@ public class GameManager : Singleton<GameManager> {
 
 
 	public static bool PurchaseShip(int ndx) {
-		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = Instance.shipPrefabs[ndx].GetComponent<Ship>();
 		if (s != null && SpendCredit(s.cost)) {
 			UpdateShipList();
 
@@ -543,7 +543,7 @@ public class GameManager : Singleton<GameManager> {
 			PlayerPrefs.Save();
 
 			// Progress toward ten purchasable ships. Reward-only ships are not counted.
-			float perc = (OwnedShipCount())/10.0f;
+			float perc = OwnedShipCount()/10.0f;
 			perc = Mathf.Clamp01(perc) * 100.0f;
 			SocialManager.ReportAchievementProgress("ACHIEVEMENT_ID_SHIP_BOUGHT", 100.0f);
 			SocialManager.IncrementAchievement("ACHIEVEMENT_ID_SHIPS_1", 1, perc);
@@ -564,7 +564,7 @@ public class GameManager : Singleton<GameManager> {
 			return false;
 
 
-		Ship s = (Ship)Instance.shipPrefabs[ndx].GetComponent(typeof(Ship));
+		Ship s = Instance.shipPrefabs[ndx].GetComponent<Ship>();
 		if (s != null) {
 			UpdateShipList();
 
@@ -910,12 +910,12 @@ public class GameManager : Singleton<GameManager> {
 
 	static void CreateShip()
 	{
-		currentShip = (GameObject)Instantiate(Instance.shipPrefabs[shipIndex]);
+		currentShip = Instantiate(Instance.shipPrefabs[shipIndex]);
 	}
 
 	public static Ship RequestShip(int index)
 	{
-		GameObject go = (GameObject)Instantiate(Instance.shipPrefabs[index]);
+		GameObject go = Instantiate(Instance.shipPrefabs[index]);
 		Ship s = go.GetComponent<Ship>();
 		return s;
 	}
@@ -1122,7 +1122,7 @@ public class GameManager : Singleton<GameManager> {
 				OptionsManager.EnableControlSetup();
 			}
 			else if (controllerPluggedIn) {
-				if ((controllers.Length == 0 || controllers[0].Length == 0)) {
+				if (controllers.Length == 0 || controllers[0].Length == 0) {
 					controllerPluggedIn = false;
 					OptionsManager.EnableControlSetup(false);
 				}
@@ -1330,7 +1330,7 @@ public class GameManager : Singleton<GameManager> {
 					}
 
 					if (levelNum > 1)
-						p.transform.rotation = Quaternion.LookRotation(Vector3.forward, new Vector3(0, UnityEngine.Random.value * 360.0f, 0)); ;
+						p.transform.rotation = Quaternion.LookRotation(Vector3.forward, new Vector3(0, UnityEngine.Random.value * 360.0f, 0));
 				}
 			}
 		}
@@ -1496,7 +1496,7 @@ public class GameManager : Singleton<GameManager> {
 			planetIndex.Remove(ndx);
 			Vector3 p = (currentPlanets[currentPlanets.Length -2].transform.position + currentPlanets[currentPlanets.Length - 1].transform.position) * 0.5f;
 			ndx = UnityEngine.Random.Range(0, fastEnemyPrefabs.Length);
-			fastEnemyObject = (GameObject)GameObject.Instantiate(fastEnemyPrefabs[ndx], p, Quaternion.identity);
+			fastEnemyObject = GameObject.Instantiate(fastEnemyPrefabs[ndx], p, Quaternion.identity);
 		}
 		else if (levelNum >= enemyLevel && planetIndex.Count > 0) {
 			if (enemyObject != null) {
@@ -1506,7 +1506,7 @@ public class GameManager : Singleton<GameManager> {
 			planetIndex.Remove(ndx);
 			Vector3 p = (currentPlanets[currentPlanets.Length - 2].transform.position + currentPlanets[currentPlanets.Length - 1].transform.position) * 0.5f;
 			ndx = UnityEngine.Random.Range(0, enemyPrefabs.Length);
-			enemyObject = (GameObject)GameObject.Instantiate(enemyPrefabs[ndx], p, Quaternion.identity);
+			enemyObject = GameObject.Instantiate(enemyPrefabs[ndx], p, Quaternion.identity);
 		}
 
 		if (levelNum >= ionCloudLevel && planetIndex.Count > 0) {
@@ -1534,7 +1534,7 @@ public class GameManager : Singleton<GameManager> {
 				planetIndex.Remove(ndx);
 				Vector3 p = (currentPlanets[ndx].transform.position + currentPlanets[ndx + 1].transform.position) * 0.5f;
 				p.z = 50f;
-				ionClouds[i] = (GameObject)GameObject.Instantiate(ionCloudPrefabs[UnityEngine.Random.Range(0, ionCloudPrefabs.Length)], p, Quaternion.identity);
+				ionClouds[i] = GameObject.Instantiate(ionCloudPrefabs[UnityEngine.Random.Range(0, ionCloudPrefabs.Length)], p, Quaternion.identity);
 			}
 		}
 
@@ -1563,7 +1563,7 @@ public class GameManager : Singleton<GameManager> {
 				int ndx = planetIndex[UnityEngine.Random.Range(0, planetIndex.Count)];
 				planetIndex.Remove(ndx);
 				Vector3 p = (currentPlanets[ndx].transform.position + currentPlanets[ndx + 1].transform.position) * 0.5f;
-				blackHole[i] = (GameObject)GameObject.Instantiate(blackholePrefabs[UnityEngine.Random.Range(0, blackholePrefabs.Length)], p, Quaternion.identity);
+				blackHole[i] = GameObject.Instantiate(blackholePrefabs[UnityEngine.Random.Range(0, blackholePrefabs.Length)], p, Quaternion.identity);
 			}
 		}
 
@@ -1588,7 +1588,7 @@ public class GameManager : Singleton<GameManager> {
 				int ndx = planetIndex[UnityEngine.Random.Range(0, planetIndex.Count)];
 				planetIndex.Remove(ndx);
 				Vector3 p = (currentPlanets[ndx].transform.position + currentPlanets[ndx + 1].transform.position) * 0.5f;
-				meteorShowers[i] = (GameObject)GameObject.Instantiate(meteorShowerPrefabs[UnityEngine.Random.Range(0, meteorShowerPrefabs.Length)], p, Quaternion.identity);
+				meteorShowers[i] = GameObject.Instantiate(meteorShowerPrefabs[UnityEngine.Random.Range(0, meteorShowerPrefabs.Length)], p, Quaternion.identity);
 			}
 		}
 	}

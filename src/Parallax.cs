@@ -46,7 +46,7 @@ public class Parallax : MonoBehaviour
         for (int i = 0; i < backgrounds.Length; i++)
         {
             // Make a clone
-            GameObject tempGO = (GameObject)Instantiate(backgrounds[i].gameObject);
+            GameObject tempGO = Instantiate(backgrounds[i].gameObject);
             clones[i] = tempGO.transform;
 
             // Get the top/right offset from the original background
@@ -161,7 +161,7 @@ public class Parallax : MonoBehaviour
     Bounds UpdateCameraBounds()
     {
         // Screen dims
-        float screenRatio = (float)Screen.width / (float)Screen.height;
+        float screenRatio = (float)Screen.width / Screen.height;
 
         // Camera measurements
         float height = mainCam.orthographicSize * 2f;

@@ -29,7 +29,7 @@ public class Planet : MonoBehaviour {
 	{
 		// spawn the landing pad
 		int landingNdx = Random.Range(0, lpSpawnParent.childCount);
-		GameObject newLP = Instantiate(lpObject, lpSpawnParent.GetChild(landingNdx).position, lpSpawnParent.GetChild(landingNdx).rotation) as GameObject;
+		GameObject newLP = Instantiate(lpObject, lpSpawnParent.GetChild(landingNdx).position, lpSpawnParent.GetChild(landingNdx).rotation);
 		landingPad = newLP.GetComponent<LandingPad>();
 		// Parented to the spawn point so the pad moves with the planet.
 		newLP.transform.SetParent(lpSpawnParent.GetChild(landingNdx));

@@ -20,7 +20,7 @@ public class PlanetIndicators : Singleton<PlanetIndicators>
 		indicators = new RectTransform[6];
 		for (int i = 0; i < indicators.Length; i++)
 		{
-			GameObject go = Instantiate(indicatorPrefab) as GameObject;
+			GameObject go = Instantiate(indicatorPrefab);
 			indicators[i] = go.GetComponent<RectTransform>();
 			indicators[i].SetParent(transform, false);
 			indicators[i].gameObject.SetActive(false);

@@ -148,7 +148,7 @@ public class RetroCamera : MonoBehaviour
             // Settles on the target shifted by the offset.
             transform.position = Vector3.Lerp(transform.position, target.position + offset, camMoveSpeed * delta);
             cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, zoom, zoomSpeed * delta);
-            if ((cam.orthographicSize >= imageAssistDistance)) shipIndicator.SetActive(true);
+            if (cam.orthographicSize >= imageAssistDistance) shipIndicator.SetActive(true);
             else shipIndicator.SetActive(false);
 
         }

@@ -83,7 +83,7 @@ public class ShipSelectPanel : MonoBehaviour
 	{
 		string suffix = string.Empty;
 		
-		float amt = (float)cost;
+		float amt = cost;
 		float amtmillions = amt / 1000000;
 		float amtthousands = amt / 1000;
 		

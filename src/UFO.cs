@@ -140,7 +140,7 @@ public class UFO : MonoBehaviour {
         // Random Circle Aim
         predictedPos += Random.insideUnitCircle * fireRadius;
 
-        DoFire(Quaternion.LookRotation (((new Vector3(predictedPos.x, predictedPos.y, 0f)) - transform.position).normalized));
+        DoFire(Quaternion.LookRotation ((new Vector3(predictedPos.x, predictedPos.y, 0f) - transform.position).normalized));
     }
 
     void DoFire(Quaternion dir) {
@@ -148,7 +148,7 @@ public class UFO : MonoBehaviour {
             return;
         lastFired = 0;
 
-        Transform obj = Instantiate(projectile, transform.position, dir) as Transform;
+        Transform obj = Instantiate(projectile, transform.position, dir);
         if (obj != null) {
             AddProjectile(obj.gameObject);
         }
