@@ -28,6 +28,6 @@ public class F3DNebula : MonoBehaviour {
 
     void SetScale()
     {
-        transform.localScale = new Vector3(1f, 1f, 1f) * Random.Range(scaleRange.x, scaleRange.y);
+        transform.localScale = Vector3.one * Random.Range(scaleRange.x, scaleRange.y);
     }
 }

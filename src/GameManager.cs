@@ -466,9 +466,8 @@ public class GameManager : Singleton<GameManager> {
 		string[] shipsList = shipsListStr.Split(',');
 		bool owned = (int.Parse(shipsList[ndx]) != 0);
 	
-		ShipContent sc;
-		sc = new ShipContent();
-		Vector2 thrustRanger = new Vector2(100.0f, 200.0f);
+		ShipContent sc = new ShipContent();
+		Vector2 thrustRange = new Vector2(100.0f, 200.0f);
 		Vector2 torqueRange = new Vector2(100.0f, 200.0f);
 		Vector2 fuelRange = new Vector2(4.0f, 5.5f);
 
@@ -479,7 +478,7 @@ public class GameManager : Singleton<GameManager> {
 		sc.cost = s.cost;
 		sc.owned = owned;
 		sc.outline = (sc.owned ? s.ownedOutline : s.invisOutline);
-		sc.accel = Mathf.Clamp01((s.thrustForce - thrustRanger.x) / (thrustRanger.y - thrustRanger.x));
+		sc.accel = Mathf.Clamp01((s.thrustForce - thrustRange.x) / (thrustRange.y - thrustRange.x));
 		sc.turn = Mathf.Clamp01((s.torqueForce - torqueRange.x) / (torqueRange.y - torqueRange.x));
 		sc.fuel = 1.0f - Mathf.Clamp01((s.burnRate - fuelRange.x) / (fuelRange.y - fuelRange.x));
 
@@ -682,8 +681,8 @@ public class GameManager : Singleton<GameManager> {
 				while (!levelReady) {
 					yield return new WaitForEndOfFrame();
 				}
-				Planet[] pCount = FindObjectsOfType<Planet>();
-				if (pCount.Length != currentPlanets.Length) {
+				Planet[] planetsFound = FindObjectsOfType<Planet>();
+				if (planetsFound.Length != currentPlanets.Length) {
 					errors++;
 				}
 			}
@@ -1300,17 +1299,17 @@ public class GameManager : Singleton<GameManager> {
 
 			currentPlanets = new Planet[planets];
 
-			int p2 = 0;
+			int firstGenerated = 0;
 
 			// On a new level, origin is the planet whose pad the player landed on. It is moved to
 			// the zero position and kept as planet 0, so only the remaining slots are generated.
 			if (origin != null) {
 				currentPlanets[0] = origin;
 				origin.transform.position = positions[0];
-				p2++;
+				firstGenerated++;
 			}
 
-			for (int i = p2; i < planets; ++i) {
+			for (int i = firstGenerated; i < planets; ++i) {
 				Transform go = PlanetGenerator.Create(positions[i], currentPlanets);
 				yield return new WaitForEndOfFrame();
 

@@ -399,8 +399,7 @@ public class GhostManager : Singleton<GhostManager> {
     // records the ship's flight for replay
     private static IEnumerator Recording()
     {
-        RecordGhost newGhost;
-        newGhost = new RecordGhost(GameManager.ShipIndex, GameManager.Level, frameRate, GameManager.Seed, SocialManager.getUsername());
+        RecordGhost newGhost = new RecordGhost(GameManager.ShipIndex, GameManager.Level, frameRate, GameManager.Seed, SocialManager.getUsername());
 
         Vector3 posAndRot;
         int ndx = 0;
@@ -418,8 +417,7 @@ public class GhostManager : Singleton<GhostManager> {
             yield return new WaitForSeconds(frameRate);
         }
 
-        GhostArray newArray;
-        newArray = new GhostArray();
+        GhostArray newArray = new GhostArray();
         // Array is sized to the current level; earlier levels copy from the previous save, which
         // must already hold Level minus one entries.
         newArray.savedGhost = new RecordGhost[GameManager.Level];

@@ -22,7 +22,7 @@ public class Nebula : MonoBehaviour
         // Each child gets its own random uniform scale.
         foreach(Transform child in nebulaParent)
         {
-            child.localScale = new Vector3(1f, 1f, 1f) * Random.Range(scaleRange.x, scaleRange.y);
+            child.localScale = Vector3.one * Random.Range(scaleRange.x, scaleRange.y);
         }
     }
 

@@ -60,12 +60,12 @@ public class Parallax : MonoBehaviour
     Vector3 ComputeOffset(Transform tr)
     {
         // Get the sprite renderer if we have one
-        SpriteRenderer spriteRIE = tr.GetComponent<SpriteRenderer>(); // Should be renamed, we use this to get bounds, not just for rendering
+        SpriteRenderer spriteRenderer = tr.GetComponent<SpriteRenderer>();
         float offsetXSize = 0;
-        if (spriteRIE != null)
+        if (spriteRenderer != null)
         {
             // Get the offsets
-            Sprite s = spriteRIE.sprite;
+            Sprite s = spriteRenderer.sprite;
             // Sprite bounds ignore the transform's scale; without a SpriteRenderer the offset is
             // zero and the clone overlaps the original.
             offsetXSize = s.bounds.size.x;

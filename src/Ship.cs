@@ -384,16 +384,16 @@ public class Ship : MonoBehaviour {
 	/// A landing counts only when every strut touches; the pad of the first strut is used.
 	/// </summary>
 	void CheckAllStruts(){
-		bool gtg = true;
+		bool allTouching = true;
 		
 		for(int i = 0; i < struts.Length; i++){
 			if(!struts[i].IsTouching) {
-				gtg = false;
+				allTouching = false;
 				break;
 			}
 		}
 
-		if(gtg){
+		if(allTouching){
 			CheckForLanding(struts[0].LandingPad);
 		}
 	}
@@ -478,11 +478,11 @@ public class Ship : MonoBehaviour {
 
 		// Impact speed uses the relative velocity so hits against moving objects count.
 		float velocity = col.relativeVelocity.magnitude * OptionsManager.speedMultiplier;
-		bool landings = false;
+		bool hullStruck = false;
 		for(int i = 0; i < col.contacts.Length; i++){
-			// landings is true when one of the ship's own colliders tagged Hull took the contact.
+			// hullStruck is true when one of the ship's own colliders tagged Hull took the contact.
 			if(col.contacts[i].otherCollider.gameObject.CompareTag("Hull")){
-				landings = true;
+				hullStruck = true;
 				break;
 			}
 		}
@@ -493,7 +493,7 @@ public class Ship : MonoBehaviour {
 			Die();
 		} else if(velocity > 25f){
 			Die();
-		} else if(velocity > 5f && landings) {
+		} else if(velocity > 5f && hullStruck) {
 			Die();
 		}
 	}
