@@ -1059,16 +1059,16 @@ public class GameManager : Singleton<GameManager> {
 	public static Transform NearestPlanet() {
 		if (currentPlanets != null && currentPlanets.Length > 0) {
 			Transform p = null;
-			float dist1 = 0;
-			float dist2 = 0;
+			float dist = 0;
+			float nearestDist = 0;
 			for (int i = 0; i < currentPlanets.Length; ++i) {
 				if (currentPlanets[i] == null || Player == null) {
 					continue;
 				}
-				dist1 = Vector3.Distance(currentPlanets[i].transform.position, Player.position);
-				if (dist1 < dist2 || p == null) {
+				dist = Vector3.Distance(currentPlanets[i].transform.position, Player.position);
+				if (dist < nearestDist || p == null) {
 					p = currentPlanets[i].transform;
-					dist2 = dist1;
+					nearestDist = dist;
 				}
 			}
 
@@ -1080,8 +1080,8 @@ public class GameManager : Singleton<GameManager> {
 	public static Transform NearestLP() {
 		if (currentPlanets != null && currentPlanets.Length > 0) {
 			Transform p = null;
-			float dist1 = 0;
-			float dist2 = 0;
+			float dist = 0;
+			float nearestDist = 0;
 			for (int i = 0; i < currentPlanets.Length; ++i) {
 				if (currentPlanets[i] == null || Player == null) {
 					continue;
@@ -1092,10 +1092,10 @@ public class GameManager : Singleton<GameManager> {
 				if (currentPlanets[i].landingPad == null) {
 					break;
 				}
-				dist1 = Vector3.Distance(currentPlanets[i].landingPad.transform.position, Player.position);
-				if (dist1 < dist2 || p == null) {
+				dist = Vector3.Distance(currentPlanets[i].landingPad.transform.position, Player.position);
+				if (dist < nearestDist || p == null) {
 					p = currentPlanets[i].landingPad.transform;
-					dist2 = dist1;
+					nearestDist = dist;
 				}
 			}
 
